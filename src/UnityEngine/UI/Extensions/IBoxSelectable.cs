@@ -1,0 +1,16 @@
+using UnityEngine;
+
+namespace UnityEngine.UI.Extensions {
+    /// <summary>
+    /// The lowercase transform matches Component.transform, so a MonoBehaviour implementing this
+    /// interface already satisfies it.
+    /// </summary>
+    public interface IBoxSelectable
+    {
+        bool selected { get; set; }
+
+        bool preSelected { get; set; }
+
+        Transform transform { get; }
+    }
+}
