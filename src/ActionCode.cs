@@ -3,7 +3,7 @@ using UnityEngine;
 
 
 /// <summary>
-/// Each member has an explicit int value, with gaps such as 9, 75 and 110 to 112 left unused. A new
+/// Each member has an explicit int value, with gaps such as 9, 75 and 102 left unused. A new
 /// code must take a value no other member holds, and existing values must not change.
 /// </summary>
 public enum WarpRequestTypeCode : int
@@ -90,6 +90,8 @@ public enum WarpRequestTypeCode : int
 	SUBSCRIBE_GAME = 94,
 	UNSUBSCRIBE_GAME = 95,
 	TAI_XIU = 96,
+	SLOT_THANTAI = 97,
+	SLOT_33 = 98,
 	LOTTERY = 99,
 	FOOTBALL = 100,
 	TRANSFER_GOLD = 101,
@@ -100,6 +102,10 @@ public enum WarpRequestTypeCode : int
 	GET_LOBBY_INFO_CONFIG = 107,
 	GET_RATE_REWARD = 108,
 	GET_LIKE_REWARD = 109,
+	CAOTHAP = 110,
+	// gold rush
+	HASH_GAME = 111,
+	SLOT_VQMM = 112,
 	DEALER_CONFIG = 113,
 	REF_CODE = 114,
 
@@ -205,7 +211,14 @@ public enum WarpResponseResultCode : int
     USER_HAS_VERIFIED = 49,
     MOBILE_VERIFIED_OTHER = 50,
     INVALID_CHIP_MAX_BET_PER_POT = 51,
+    FAIL = 52,
     INVALID_CARD_PROVIDER = 55,
+    /// <summary>
+    /// An alias of INVALID_CHIP_MIN_BET, since both are 24: a mini-game or slot request refused for
+    /// lack of gold (GoldRushCtl tests status 24, the slot shows "not enough to bet").
+    /// </summary>
+    ERR_REQUEST_NOT_ALLOW = 24,
+    ERR_REQUEST_PERMISSION_ALLOW = 56,
     //client local
     NOT_INTERNET_CONNECTION = 100
 

@@ -1,0 +1,11 @@
+using UnityEngine.SceneManagement;
+
+/// <summary>The build settings' scene list: each scene's builder stands in for its scene file.</summary>
+public static class Scenes
+{
+    public static void Register()
+    {
+        SceneManager.RegisterBuilder("Loading", LoadingScene.Create);
+        SceneManager.RegisterBuilder("Test", TestScene.Create);
+    }
+}

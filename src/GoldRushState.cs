@@ -1,0 +1,5 @@
+public enum GoldRushState
+{
+    end,
+    playing
+}

@@ -1,0 +1,4 @@
+public class RoomRequest
+{
+    public int roomId;
+}

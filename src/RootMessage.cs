@@ -1,0 +1,6 @@
+using System.Collections.Generic;
+
+public class RootMessage
+{
+    public List<Message> messages;
+}

@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+
+/// <summary>
+/// A SUBSCRIBE_LOBBY reply: the lobby's rooms.
+/// </summary>
+public class RootRoom
+{
+    public List<RoomSlot> rooms;
+}

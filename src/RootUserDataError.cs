@@ -1,0 +1,7 @@
+/// <summary>
+/// A failed AUTH reply: the server's message.
+/// </summary>
+public class RootUserDataError
+{
+    public string desc;
+}

@@ -1,0 +1,9 @@
+/// <summary>
+/// A Tài Xỉu request: type is a SendType, pot the side (0 or 1) and bet the stake.
+/// </summary>
+public class TaixiuRequest
+{
+    public int type;
+    public int bet;
+    public int pot;
+}

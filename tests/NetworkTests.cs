@@ -1,0 +1,136 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+/// <summary>The captured AUTH frame's decoder, and the rules the network layer rests on.</summary>
+public class NetworkTests
+{
+    static byte[] Payload(ZenDictionary data) => data.ToStream().ToArray();
+
+    static byte[] Response(WarpRequestTypeCode code, int result, byte[] payload) =>
+        new byte[] { 1, (byte)code, (byte)result, 0, 3 }.Concat(BitConverter.GetBytes(payload.Length).Reverse()).Concat(payload).ToArray();
+
+    static byte[] Notify(WarpNotifyTypeCode code, byte[] payload) =>
+        new byte[] { 2, (byte)code, 0, 3 }.Concat(BitConverter.GetBytes(payload.Length).Reverse()).Concat(payload).ToArray();
+
+    static WebSocketClient NewClient()
+    {
+        Harness.Reset();
+        return new GameObject("Ws").AddComponent<WebSocketClient>();
+    }
+
+    [Fact]
+    public void TestSceneTracesTheDecodedAuthFrame()
+    {
+        Harness.Reset();
+        var log = Harness.Log(() =>
+        {
+            SceneManager.LoadScene("Test");
+            FrameLoop.Run(0.1f);
+        });
+        Assert.Contains("payLoadSize 532", log);
+        Assert.Contains("\"sessionid\":2052977892", log);
+        Assert.Contains("\"username\":\"player1234\"", log);
+        Assert.Contains("\"gold\":93965", log);
+    }
+
+    [Fact]
+    public void ResponseDataRaisesOneEventPerWholeFrame()
+    {
+        var ws = NewClient();
+        var feedback = (WarpResponseResultCode)(-1);
+        string chat = null;
+        ws.OnFeedbackDone += status => feedback = status;
+        ws.OnWorldChat += data => chat = data["message"].str;
+
+        ws.ResponseData(Response(WarpRequestTypeCode.FEEDBACK, (int)WarpResponseResultCode.SUCCESS, Payload(new ZenDictionary { { "z", 1 } })));
+        Assert.Equal(WarpResponseResultCode.SUCCESS, feedback);
+
+        var frame = Notify(WarpNotifyTypeCode.WORLD_CHAT_NOTIFICATION, Payload(new ZenDictionary { { "message", "xin chào" } }));
+        ws.ResponseData(frame.Take(6).ToArray());
+        Assert.Null(chat);
+        ws.ResponseData(frame.Skip(6).ToArray());
+        Assert.Equal("xin chào", chat);
+
+        chat = null;
+        ws.ResponseData(new byte[] { 9, 1, 2, 3 });
+        ws.ResponseData(frame);
+        Assert.Equal("xin chào", chat);
+    }
+
+    static (WebSocketClient ws, Socket server) Connected()
+    {
+        var ws = NewClient();
+        var listener = new TcpListener(IPAddress.Loopback, 0);
+        listener.Start();
+        WebSocketClient.warp_host = "127.0.0.1";
+        WebSocketClient.warp_port = ((IPEndPoint)listener.LocalEndpoint).Port;
+        bool connected = false;
+        ws.StartConnect(() => connected = true);
+        Assert.True(Harness.RunUntil(() => connected));
+        var server = listener.AcceptSocket();
+        listener.Stop();
+        server.ReceiveTimeout = 2000;
+        return (ws, server);
+    }
+
+    static byte[] Read(Socket socket, int count)
+    {
+        var bytes = new byte[count];
+        for (int got = 0; got < count;) got += socket.Receive(bytes, got, count - got, SocketFlags.None);
+        return bytes;
+    }
+
+    [Fact]
+    public void SendPutsTheBigEndianHeaderOnTheWire()
+    {
+        var (ws, server) = Connected();
+        ws.sessionId = 0x01020304;
+        SocketRequest.Feedback(FeedbackType.OTHER, "hay");
+
+        var header = Read(server, 16);
+        Assert.Equal(new byte[] { 0, (byte)WarpRequestTypeCode.FEEDBACK, 1, 2, 3, 4, 0, 0, 0, 0, 0, (byte)WarpContentTypeCode.MESSAGE_PACK }, header.Take(12));
+        int length = BitConverter.ToInt32(header.Skip(12).Reverse().ToArray(), 0);
+        var payload = ZenMessagePack.DeserializeObject(Read(server, length));
+        Assert.Equal("hay", payload["content"].str);
+    }
+
+    [Fact]
+    public void SendIsDroppedWhileItsTimeOutIsPending()
+    {
+        var (ws, server) = Connected();
+        int timeOuts = 0;
+        ws.Send(WarpRequestTypeCode.GET_MESSAGES, null, () => timeOuts++, 1f);
+        ws.Send(WarpRequestTypeCode.GET_MESSAGES, null, () => timeOuts++, 1f);
+        FrameLoop.Run(1.1f);
+        Assert.Equal(1, timeOuts);
+        ws.Send(WarpRequestTypeCode.GET_MESSAGES, null);
+
+        var first = Read(server, 16);
+        Read(server, BitConverter.ToInt32(first.Skip(12).Reverse().ToArray(), 0));
+        var second = Read(server, 16);
+        Assert.Equal((byte)WarpRequestTypeCode.GET_MESSAGES, second[1]);
+        server.ReceiveTimeout = 200;
+        Read(server, BitConverter.ToInt32(second.Skip(12).Reverse().ToArray(), 0));
+        Assert.Throws<SocketException>(() => Read(server, 1));
+    }
+
+    [Fact]
+    public void MoneyHasDotsAndTheHttpFieldRoundTrips()
+    {
+        Assert.Equal("100.000", App.FormatMoney(100000));
+        Assert.Equal("1.234.567", App.FormatMoney(1234567L));
+        Assert.Equal("950", App.FormatMoney(950));
+        var text = "{\"user\":\"Thẻ tạm hết\"}";
+        byte[] key = new byte[32], iv = new byte[16];
+        key[0] = iv[0] = 7;
+        var cipher = App.EncryptString(text, key, iv);
+        Assert.NotEqual(text, cipher);
+        Assert.Equal(text, App.DecryptString(cipher, key, iv));
+    }
+}
