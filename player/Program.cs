@@ -6,9 +6,9 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 
 /// <summary>
-/// The start: plays the Unity player's part. Registers the scenes, loads the first one (the
-/// Loading scene, or the one named on the command line), runs the frame loop in real time and
-/// takes one command a line from standard input. The screen goes to standard output, the log to
+/// The start: plays the Unity player's part. Starts the game server's stand-in, registers the
+/// scenes, loads the first one (the Loading scene, or the one named on the command line), runs the
+/// frame loop in real time and takes one command a line from standard input. The screen goes to standard output, the log to
 /// standard error.
 /// </summary>
 public static class Program
@@ -18,6 +18,7 @@ public static class Program
         var screen = Console.Out;
         Console.SetOut(Console.Error);
         Commands.Out = screen;
+        using var server = Settings.StartServer();
         Scenes.Register();
         SceneManager.LoadScene(args.Length > 0 ? args[0] : "Loading");
 
@@ -29,6 +30,7 @@ public static class Program
             lines.CompleteAdding();
         }) { IsBackground = true }.Start();
         screen.WriteLine(Commands.Help);
+        screen.WriteLine("local data: " + Application.persistentDataPath);
 
         var clock = Stopwatch.StartNew();
         double last = 0, resumeAt = 0;

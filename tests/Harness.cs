@@ -43,3 +43,55 @@ public static class Harness
         return log.ToString();
     }
 }
+
+/// <summary>
+/// The game as the player starts it: the server's stand-in, the scenes, the Loading scene that
+/// brings in the Lobby, and a saved account (none: the registration form opens).
+/// </summary>
+public sealed class Game : IDisposable
+{
+    public readonly GameServer Server;
+
+    public Game(string user = "player1234", string pass = "123456")
+    {
+        Harness.Reset();
+        Server = Settings.StartServer();
+        if (user != null)
+        {
+            var data = new JSONObject(Const.SAVED_DATA_MODEL);
+            data["username"].str = user;
+            data["pass"].str = pass;
+            PlayerPrefs.SetString("saved_data", data.Print());
+        }
+        SceneManager.LoadScene("Loading");
+        Until(() => Lobby != null && Lobby.GameConfig != null && (user == null || Lobby.me != null || Dialog != null));
+    }
+
+    public LobbyCtl Lobby => LobbyCtl.Instance;
+
+    /// <summary>The dialog's text while it is open.</summary>
+    public string Dialog => Lobby.dialogCtl.gameObject.activeSelf ? Lobby.dialogCtl.txts[0].text : null;
+
+    /// <summary>Player commands, one after the other, with a frame between them.</summary>
+    public void Do(params string[] commands)
+    {
+        foreach (var command in commands)
+        {
+            Commands.Run(command);
+            FrameLoop.Step(0.02f);
+        }
+    }
+
+    public string Text(string path) => Commands.Find(path).GetComponent<TMPro.TextMeshProUGUI>().text;
+
+    public bool Shown(string path) => Commands.Find(path).activeInHierarchy;
+
+    public void Until(Func<bool> done, double seconds = 5) => Assert.True(Harness.RunUntil(done, seconds));
+
+    public void Dispose()
+    {
+        if (WebSocketClient.Ws != null) WebSocketClient.Ws.CloseSocket();
+        Server.Dispose();
+        SceneManager.Reset();
+    }
+}

@@ -6,6 +6,7 @@ public static class Scenes
     public static void Register()
     {
         SceneManager.RegisterBuilder("Loading", LoadingScene.Create);
+        SceneManager.RegisterBuilder("Lobby", LobbyScene.Create);
         SceneManager.RegisterBuilder("Test", TestScene.Create);
     }
 }
