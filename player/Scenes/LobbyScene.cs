@@ -33,24 +33,24 @@ public static partial class LobbyScene
 
         lobby.regCtl = Reg(canvas);
         lobby.userInfoCtl = UserInfo(canvas, lobby);
-        AddPopups(canvas, lobby);
-        AddInbox(canvas, lobby);
-        AddPayments(canvas, lobby);
-        AddFreeGold(canvas, lobby);
-        AddTaiXiu(canvas, lobby);
-        AddGoldRush(canvas, lobby);
-        AddSlot(canvas, lobby);
+        AddPopups(canvas, bar, lobby);
+        AddInbox(canvas, bar, lobby);
+        AddPayments(canvas, bar, lobby);
+        AddFreeGold(canvas, bar, lobby);
+        AddTaiXiu(canvas, bar, lobby);
+        AddGoldRush(canvas, bar, lobby);
+        AddSlot(canvas, bar, lobby);
         lobby.loadingIcon = Build.Image("LoadingIcon", canvas, "loading", false).gameObject;
         lobby.dialogCtl = Dialog(canvas);
     }
 
-    static partial void AddPopups(Transform canvas, LobbyCtl lobby);
-    static partial void AddInbox(Transform canvas, LobbyCtl lobby);
-    static partial void AddPayments(Transform canvas, LobbyCtl lobby);
-    static partial void AddFreeGold(Transform canvas, LobbyCtl lobby);
-    static partial void AddTaiXiu(Transform canvas, LobbyCtl lobby);
-    static partial void AddGoldRush(Transform canvas, LobbyCtl lobby);
-    static partial void AddSlot(Transform canvas, LobbyCtl lobby);
+    static partial void AddPopups(Transform canvas, Transform bar, LobbyCtl lobby);
+    static partial void AddInbox(Transform canvas, Transform bar, LobbyCtl lobby);
+    static partial void AddPayments(Transform canvas, Transform bar, LobbyCtl lobby);
+    static partial void AddFreeGold(Transform canvas, Transform bar, LobbyCtl lobby);
+    static partial void AddTaiXiu(Transform canvas, Transform bar, LobbyCtl lobby);
+    static partial void AddGoldRush(Transform canvas, Transform bar, LobbyCtl lobby);
+    static partial void AddSlot(Transform canvas, Transform bar, LobbyCtl lobby);
 
     /// <summary>A pop-up object with its controller and the body its Show scales.</summary>
     public static T Popup<T>(string name, Transform canvas, out Transform body) where T : Component
