@@ -35,69 +35,65 @@ namespace GoogleMobileAds.Api
 
     public class CustomNativeEventArgs : EventArgs { }
 
-    public class RewardBasedVideoAd
+    /// <summary>What both ad kinds share: the load and the events around Show.</summary>
+    public abstract class Ad
+    {
+        public event EventHandler<EventArgs> OnAdLoaded, OnAdOpening, OnAdClosed, OnAdLeavingApplication;
+        public event EventHandler<AdFailedToLoadEventArgs> OnAdFailedToLoad;
+
+        protected bool loaded;
+
+        protected void Load(string adUnitId)
+        {
+            string error = MobileAds.LoadError(adUnitId);
+            loaded = error == null;
+            if (loaded) OnAdLoaded?.Invoke(this, EventArgs.Empty);
+            else OnAdFailedToLoad?.Invoke(this, new AdFailedToLoadEventArgs { Message = error });
+        }
+
+        public bool IsLoaded() => loaded;
+
+        /// <summary>Opens, plays and closes a loaded ad, which then needs loading again.</summary>
+        public void Show()
+        {
+            if (!loaded) return;
+            loaded = false;
+            OnAdOpening?.Invoke(this, EventArgs.Empty);
+            Play();
+            OnAdClosed?.Invoke(this, EventArgs.Empty);
+        }
+
+        protected virtual void Play() { }
+    }
+
+    public class RewardBasedVideoAd : Ad
     {
         public static RewardBasedVideoAd Instance { get; } = new RewardBasedVideoAd();
 
-        public event EventHandler<EventArgs> OnAdLoaded, OnAdOpening, OnAdStarted, OnAdClosed, OnAdLeavingApplication;
-        public event EventHandler<AdFailedToLoadEventArgs> OnAdFailedToLoad;
+        public event EventHandler<EventArgs> OnAdStarted;
         public event EventHandler<Reward> OnAdRewarded;
 
         /// <summary>Stub-only: the next video is closed before its reward, as when the viewer skips it.</summary>
         public bool closeBeforeReward;
 
-        bool loaded;
+        public void LoadAd(AdRequest request, string adUnitId) => Load(adUnitId);
 
-        public void LoadAd(AdRequest request, string adUnitId)
+        protected override void Play()
         {
-            string error = MobileAds.LoadError(adUnitId);
-            loaded = error == null;
-            if (loaded) OnAdLoaded?.Invoke(this, EventArgs.Empty);
-            else OnAdFailedToLoad?.Invoke(this, new AdFailedToLoadEventArgs { Message = error });
-        }
-
-        public bool IsLoaded() => loaded;
-
-        public void Show()
-        {
-            if (!loaded) return;
-            loaded = false;
-            OnAdOpening?.Invoke(this, EventArgs.Empty);
             OnAdStarted?.Invoke(this, EventArgs.Empty);
             // The reward the SDK's sample rewarded ad unit grants.
             if (!closeBeforeReward) OnAdRewarded?.Invoke(this, new Reward { Type = "coins", Amount = 10 });
             closeBeforeReward = false;
-            OnAdClosed?.Invoke(this, EventArgs.Empty);
         }
     }
 
-    public class InterstitialAd
+    public class InterstitialAd : Ad
     {
-        public event EventHandler<EventArgs> OnAdLoaded, OnAdOpening, OnAdClosed, OnAdLeavingApplication;
-        public event EventHandler<AdFailedToLoadEventArgs> OnAdFailedToLoad;
-
         readonly string adUnitId;
-        bool loaded;
 
         public InterstitialAd(string adUnitId) => this.adUnitId = adUnitId;
 
-        public void LoadAd(AdRequest request)
-        {
-            string error = MobileAds.LoadError(adUnitId);
-            loaded = error == null;
-            if (loaded) OnAdLoaded?.Invoke(this, EventArgs.Empty);
-            else OnAdFailedToLoad?.Invoke(this, new AdFailedToLoadEventArgs { Message = error });
-        }
-
-        public bool IsLoaded() => loaded;
-
-        public void Show()
-        {
-            if (!loaded) return;
-            loaded = false;
-            OnAdOpening?.Invoke(this, EventArgs.Empty);
-            OnAdClosed?.Invoke(this, EventArgs.Empty);
-        }
+        public void LoadAd(AdRequest request) => Load(adUnitId);
 
         public void Destroy() => loaded = false;
     }
