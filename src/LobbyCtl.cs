@@ -151,6 +151,7 @@ public class LobbyCtl : MonoBehaviour
 
         WebSocketClient.Ws.OnNotifyAll += OnNotifyAll;
         WebSocketClient.Ws.OnUpdatedMoneyDone += OnUpdatedMoney;
+        WebSocketClient.Ws.OnGetMessagesDone += OnGetMessage;
         taiXiuOnMiniGameGroup.StartListen();
     }
 
