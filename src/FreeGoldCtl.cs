@@ -312,6 +312,12 @@ public class FreeGoldCtl : MonoBehaviour
 		SocketRequest.UpdateRefCode(-1, -1, string.Empty);
 	}
 
+	public void SendRefCode()
+	{
+		int.TryParse(idIpf.text, out int refUserId);
+		SocketRequest.UpdateRefCode(refUserId, 0, codeIpf.text);
+	}
+
 	private void OnUpdateRefCode(WarpResponseResultCode status, JSONObject data)
 	{
 		if (status == WarpResponseResultCode.SUCCESS && data != null)
