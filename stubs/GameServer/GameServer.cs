@@ -57,6 +57,7 @@ public sealed partial class GameServer : IDisposable
         RegisterAccounts();
         RegisterInbox();
         RegisterFreeGold();
+        RegisterLobbyPopups();
     }
 
     /// <summary>Answers request code with handle; only an anonymous handler serves a connection not logged in.</summary>
