@@ -66,7 +66,11 @@ public sealed partial class GameServer
             while (true)
             {
                 var context = http.GetContext();
-                ThreadPool.QueueUserWorkItem(_ => Serve(context));
+                ThreadPool.QueueUserWorkItem(_ =>
+                {
+                    try { Serve(context); }
+                    catch (Exception e) when (e is ObjectDisposedException || e is HttpListenerException) { } // stopped meanwhile
+                });
             }
         }
         catch (Exception e) when (e is HttpListenerException || e is ObjectDisposedException || e is InvalidOperationException)
