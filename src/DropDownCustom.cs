@@ -14,7 +14,7 @@ public class DropDownCustom : MonoBehaviour {
     }
 
     void OnEnable () {
-        Value = string.Empty;
+        Value = "none";
         txt.text = "Chọn mệnh giá";
     }
 

@@ -30,6 +30,7 @@ public class ExchangeCtl : MonoBehaviour
 	{
 		this.transform.position = LobbyCtl.Instance.popUpTargetPos.position;
 		this.gameObject.SetActive(true);
+		if (!isLoaded) StartCoroutine(_GetConfig());
 
 		//Animation
 		body.localScale = 0.95f * Vector2.one;

@@ -147,11 +147,11 @@ public class TopUpCardCtl : MonoBehaviour
             LobbyCtl.Instance.dialogCtl.Show("Vui lòng nhập đầy đủ seri, mã thẻ.");
             return;
         }
-        if (pinIpf.text.Length < configData[tabGroupCtl.currentTabName]["min_serial"].i || pinIpf.text.Length > configData[tabGroupCtl.currentTabName]["max_serial"].i){
+        if (pinIpf.text.Length < configData[tabGroupCtl.currentTabName]["min_pin"].i || pinIpf.text.Length > configData[tabGroupCtl.currentTabName]["max_pin"].i){
             LobbyCtl.Instance.dialogCtl.Show("Mã thẻ sai định dạng.");
             return;
         }
-        if (seriIpf.text.Length < configData[tabGroupCtl.currentTabName]["min_pin"].i || seriIpf.text.Length > configData[tabGroupCtl.currentTabName]["max_pin"].i){
+        if (seriIpf.text.Length < configData[tabGroupCtl.currentTabName]["min_serial"].i || seriIpf.text.Length > configData[tabGroupCtl.currentTabName]["max_serial"].i){
             LobbyCtl.Instance.dialogCtl.Show("Seri sai định dạng.");
             return;
         }
