@@ -14,7 +14,7 @@ public sealed partial class GameServer
 
     public static partial class WarpNotifyTypeCode
     {
-        public const int NOTIFY_SESSION_EXPIRED = 47;
+        public const int UPDATE_MONEY = 8, NOTIFY_SESSION_EXPIRED = 47;
     }
 
     public sealed class User
@@ -38,6 +38,13 @@ public sealed partial class GameServer
         On(WarpRequestTypeCode.SEND_KEEP_ALIVE, (session, request) => Reply.Ok(), anonymous: true);
         On(WarpRequestTypeCode.UPDATE_AVATAR, UpdateAvatar);
         On(WarpRequestTypeCode.CHANGE_PASS, ChangePass);
+    }
+
+    /// <summary>The user's gold changes by gold, and the user's client hears the new amount (UPDATE_MONEY).</summary>
+    public void AddGold(User user, long gold)
+    {
+        user.Gold += gold;
+        Notify(user, WarpNotifyTypeCode.UPDATE_MONEY, new Dictionary<string, object> { ["gold"] = user.Gold });
     }
 
     /// <summary>The account of that user name, or null.</summary>

@@ -10,11 +10,6 @@ public sealed partial class GameServer
         public const int IAP_TOPUP = 80, REF_CODE = 114;
     }
 
-    public static partial class WarpNotifyTypeCode
-    {
-        public const int UPDATE_MONEY = 8;
-    }
-
     /// <summary>The gold a user gets for entering a referrer's ID and code.</summary>
     public long RefReward = 10000;
     /// <summary>Billing switch: the store pays a receipt only when a test sets this.</summary>
@@ -58,7 +53,7 @@ public sealed partial class GameServer
                 : null;
             if (error != null) return Reply.Fail(new Dictionary<string, object> { ["desc"] = error });
             referred.Add(user);
-            Pay(user, RefReward);
+            AddGold(user, RefReward);
         }
         return Reply.Ok(new Dictionary<string, object> { ["ref_code"] = RefCodeOf(user), ["value"] = RefReward });
     }
@@ -68,13 +63,7 @@ public sealed partial class GameServer
     {
         string product = Str(request, "product_id");
         if (!StorePays || !StoreProducts.TryGetValue(product.Substring(product.LastIndexOf('.') + 1), out long gold)) return Reply.Fail();
-        Pay(session.User, gold);
+        AddGold(session.User, gold);
         return Reply.Ok();
-    }
-
-    void Pay(User user, long gold)
-    {
-        user.Gold += gold;
-        Notify(user, WarpNotifyTypeCode.UPDATE_MONEY, new Dictionary<string, object> { ["gold"] = user.Gold });
     }
 }

@@ -58,6 +58,7 @@ public sealed partial class GameServer : IDisposable
         RegisterInbox();
         RegisterFreeGold();
         RegisterLobbyPopups();
+        RegisterPayments();
     }
 
     /// <summary>Answers request code with handle; only an anonymous handler serves a connection not logged in.</summary>
