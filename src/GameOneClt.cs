@@ -166,7 +166,7 @@ public class GameOneClt : MonoBehaviour
     {
         sounds[0].clip = bgClips;
        
-        if (LobbyCtl.Instance.localSavedData["sound_fx"].b)
+        if (LobbyCtl.Instance.localSavedData["sound_bg"].b)
         {
             sounds[0].Play();
         }
@@ -183,7 +183,7 @@ public class GameOneClt : MonoBehaviour
         txtReeSpinsNum.text = Const.currentRoom["freeSpin"].i.ToString();
         currentUserMoney = LobbyCtl.Instance.me.gold;
         txtUserMoney.text = App.FormatMoney(currentUserMoney);
-        txtCurrentChestValue.text = App.FormatMoney(Const.currentRoom["freeSpin"].i);
+        SetChestValue(Const.currentRoom["room"]["funds"].i);
         popNorRs.SetActive(false);
 
         // This order must match the server's line numbers: line_num n uses entry n - 1.

@@ -311,4 +311,60 @@ public class LobbyCtl : MonoBehaviour
         FakePot();
         allPotCtl.Show(potValues);
     }
+
+    [Header("--- SLOT ---")]
+    [Tooltip("the slot data's download: 0: progress bar (its parent shows meanwhile) | 1: the slot button, tinted meanwhile")]
+    public UnityEngine.UI.Image[] slotLoadImgs;
+    [Tooltip("the slot data's download: 0: percent | 1: time")]
+    public TextMeshProUGUI[] slotLoadTxts;
+
+    /// <summary>
+    /// Lobby button: the slot game. Asks for its rooms, joins the first, fetches its data when
+    /// Const.loadData (once: the file is cached), then opens the "Game1" scene over the lobby.
+    /// </summary>
+    public void OpenSlot()
+    {
+        if (CurrPlayerPos == "Lobby") StartCoroutine(_OpenSlot());
+    }
+
+    IEnumerator _OpenSlot()
+    {
+        CurrPlayerPos = "Game1";
+        ShowLoadingIcon(true);
+        Const.currentRoom = null;
+        bool failed = false;
+        WebSocketClient.GetRoomsDelegate onRooms = (status, rooms) =>
+        {
+            Const.currentRoomList = rooms;
+            failed = status != WarpResponseResultCode.SUCCESS;
+            if (!failed) SocketRequest.JoinRoom(1, 100);
+        };
+        WebSocketClient.JoinRoomDoneDelegate onJoin = (status, room) =>
+        {
+            failed = status != WarpResponseResultCode.SUCCESS;
+            if (!failed) Const.currentRoom = room;
+        };
+        WebSocketClient.Ws.OnGetRoomsDone += onRooms;
+        WebSocketClient.Ws.OnJoinRoomDone += onJoin;
+        WebSocketClient.Ws.Send(WarpRequestTypeCode.GET_ROOMS, null, () => failed = true);
+        while (Const.currentRoom == null && !failed) yield return null;
+        WebSocketClient.Ws.OnGetRoomsDone -= onRooms;
+        WebSocketClient.Ws.OnJoinRoomDone -= onJoin;
+        ShowLoadingIcon(false);
+        if (!failed && Const.loadData)
+        {
+            yield return LoadingCtl.LoadAssetBundle("game1", slotLoadImgs[0], slotLoadImgs[1], slotLoadTxts[0], slotLoadTxts[1]);
+            dataLoaded[0] = AssetBundle.LoadFromFile(Const.loadDataPath + "game1.dlc");
+            failed = dataLoaded[0] == null;
+        }
+        if (failed)
+        {
+            CurrPlayerPos = "Lobby";
+            dialogCtl.Show(Const.errorHappenTryAgain);
+            yield break;
+        }
+        yield return SceneManager.LoadSceneAsync("Game1", LoadSceneMode.Additive);
+        SceneManager.SetActiveScene(SceneManager.GetSceneByName("Game1"));
+        sounds.Stop();
+    }
 }

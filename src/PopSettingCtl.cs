@@ -56,7 +56,7 @@ public class PopSettingCtl : MonoBehaviour
     public void OpenFanpage()
     {
         gameObject.SetActive(false);
-        Application.OpenURL("fanpageLink");
+        Application.OpenURL(Const.fanpageLink);
     }
 
     public void OpenReply()

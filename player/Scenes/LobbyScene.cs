@@ -66,7 +66,7 @@ public static partial class LobbyScene
         return Build.Button("BtnClose", parent, popup, nameof(GameObject.SetActive), false);
     }
 
-    static DialogCtl Dialog(Transform canvas)
+    internal static DialogCtl Dialog(Transform canvas)
     {
         var dialog = Popup<DialogCtl>("Dialog", canvas, out var body);
         dialog.body = body;

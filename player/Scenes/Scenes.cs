@@ -8,5 +8,6 @@ public static class Scenes
         SceneManager.RegisterBuilder("Loading", LoadingScene.Create);
         SceneManager.RegisterBuilder("Lobby", LobbyScene.Create);
         SceneManager.RegisterBuilder("Test", TestScene.Create);
+        SceneManager.RegisterBuilder("Game1", Game1Scene.Create);
     }
 }

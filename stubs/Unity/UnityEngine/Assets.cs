@@ -83,6 +83,14 @@ namespace UnityEngine
 
     public sealed class AssetBundle : Object
     {
+        /// <summary>A bundle named after the file, with no assets in it; null (and an error) when the file is missing.</summary>
+        public static AssetBundle LoadFromFile(string path)
+        {
+            if (File.Exists(path)) return new AssetBundle { name = Path.GetFileName(path) };
+            Debug.LogError("Unable to open archive file: " + path);
+            return null;
+        }
+
         /// <summary>The bundle object is destroyed (compares == null afterwards).</summary>
         public void Unload(bool unloadAllLoadedObjects) => m_Destroyed = true;
     }
