@@ -9,5 +9,6 @@ public static class Scenes
         SceneManager.RegisterBuilder("Lobby", LobbyScene.Create);
         SceneManager.RegisterBuilder("Test", TestScene.Create);
         SceneManager.RegisterBuilder("MiniGame1", MiniGame1Scene.Create);
+        SceneManager.RegisterBuilder("Game1", Game1Scene.Create);
     }
 }

@@ -59,6 +59,7 @@ public sealed partial class GameServer : IDisposable
         RegisterFreeGold();
         RegisterLobbyPopups();
         RegisterPayments();
+        RegisterSlot();
     }
 
     /// <summary>Answers request code with handle; only an anonymous handler serves a connection not logged in.</summary>
@@ -181,6 +182,9 @@ public sealed partial class GameServer : IDisposable
         body.CopyTo(frame, head.Length + 4);
         return frame;
     }
+
+    /// <summary>The time as the client shows it.</summary>
+    static string Now() => DateTime.Now.ToString("dd/MM/yyyy HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
 
     /// <summary>Text of a request field ("" when missing).</summary>
     static string Str(JsonObject request, string key) => request[key]?.ToString() ?? "";

@@ -124,7 +124,6 @@ public sealed partial class GameServer
         return reply;
     }
 
-    static string Now() => DateTime.Now.ToString("dd/MM/yyyy HH:mm:ss", CultureInfo.InvariantCulture);
 
     static string Money(long value) => value.ToString("N0", CultureInfo.InvariantCulture).Replace(',', '.');
 
