@@ -235,11 +235,11 @@ public class TaiXiuCtl : MonoBehaviour
 
                 SetHistory(historyData);
 
-				txtAllBet[0].text = App.FormatMoney(data["room"]["maxBet"].i);
-				txtAllBet[1].text = App.FormatMoney(data["room"]["minBet"].i);
+				txtAllBet[0].text = App.FormatMoney(data["room"]["minBet"].i);
+				txtAllBet[1].text = App.FormatMoney(data["room"]["maxBet"].i);
 
-				txtUserCount[0].text = App.FormatMoney(data["room"]["maxCount"].i);
-				txtUserCount[1].text = App.FormatMoney(data["room"]["minCount"].i);
+				txtUserCount[0].text = App.FormatMoney(data["room"]["minCount"].i);
+				txtUserCount[1].text = App.FormatMoney(data["room"]["maxCount"].i);
 
                 // Match id 0 is shown as "---".
                 txtCurrentMatchId.text = data["match_id"].i == 0 ? "---" : "#" + data["match_id"].i;
