@@ -30,7 +30,7 @@ public sealed partial class GameServer : IDisposable
 
     public static partial class WarpResponseResultCode
     {
-        public const int SUCCESS = 0, FAIL = 52;
+        public const int SUCCESS = 0, ERR_REQUEST_NOT_ALLOW = 24, FAIL = 52;
     }
 
     /// <summary>A result code and its payload map (an empty map when none).</summary>
@@ -60,6 +60,7 @@ public sealed partial class GameServer : IDisposable
         RegisterLobbyPopups();
         RegisterPayments();
         RegisterSlot();
+        RegisterTaiXiu();
     }
 
     /// <summary>Answers request code with handle; only an anonymous handler serves a connection not logged in.</summary>

@@ -16,11 +16,6 @@ public sealed partial class GameServer
         public const int ACTIONS_IN_LOBBY = 14;
     }
 
-    public static partial class WarpResponseResultCode
-    {
-        public const int ERR_REQUEST_NOT_ALLOW = 24;
-    }
-
     /// <summary>Set by a test: the next spin's 15 cells ("icon 1"…"icon 7", row-major, 5 wide) instead of a random draw.</summary>
     public string[] NextSlotGrid;
 
