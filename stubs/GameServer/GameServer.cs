@@ -55,6 +55,7 @@ public sealed partial class GameServer : IDisposable
     {
         Host = host;
         RegisterAccounts();
+        RegisterGoldRush();
     }
 
     /// <summary>Answers request code with handle; only an anonymous handler serves a connection not logged in.</summary>
