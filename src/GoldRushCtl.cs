@@ -408,6 +408,8 @@ public class GoldRushCtl : MonoBehaviour
 
     #region NPP_FUNC
     void AddListener() {
+        // The scene load's OnEnable subscribed too, and no USER_QUIT undid it.
+        RemoveListener();
         WebSocketClient.Ws.OnMinigameResponse += OnMinigameResponse;
         WebSocketClient.Ws.OnMiniRoomChanged += OnMiniRoomChanged;
         WebSocketClient.Ws.OnUserHistory += OnUserHistory;
