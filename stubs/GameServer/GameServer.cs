@@ -61,6 +61,7 @@ public sealed partial class GameServer : IDisposable
         RegisterPayments();
         RegisterSlot();
         RegisterTaiXiu();
+        RegisterGoldRush();
     }
 
     /// <summary>Answers request code with handle; only an anonymous handler serves a connection not logged in.</summary>
