@@ -15,7 +15,7 @@ public static class Harness
     {
         SceneManager.Reset();
         Application.persistentDataPath = Directory.CreateTempSubdirectory("game").FullName;
-        WebSocketClient.httpRequest = WebSocketClient.outSideHttpRequest = "http://127.0.0.1:1/";
+        WebSocketClient.httpRequest = WebSocketClient.outSideHttpRequest = "http://" + Settings.Host + ":1/";
         Scenes.Register();
     }
 

@@ -66,9 +66,9 @@ public class NetworkTests
     static (WebSocketClient ws, Socket server) Connected()
     {
         var ws = NewClient();
-        var listener = new TcpListener(IPAddress.Loopback, 0);
+        var listener = new TcpListener(IPAddress.Parse(Settings.Host), 0);
         listener.Start();
-        WebSocketClient.warp_host = "127.0.0.1";
+        WebSocketClient.warp_host = Settings.Host;
         WebSocketClient.warp_port = ((IPEndPoint)listener.LocalEndpoint).Port;
         bool connected = false;
         ws.StartConnect(() => connected = true);

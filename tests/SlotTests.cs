@@ -67,7 +67,7 @@ public class SlotTests
         Assert.Equal("Lobby", game.Lobby.CurrPlayerPos);
 
         // the cached file needs no download; without it a failed one keeps the player in the lobby
-        Const.loadDataUrl = "http://127.0.0.1:1/";
+        Const.loadDataUrl = "http://" + Settings.Host + ":1/";
         Enter(game).Do($"click {Ui}Header/BtnHome");
         game.Until(() => !SceneManager.GetSceneByName("Game1").isLoaded);
         File.Delete(Const.loadDataPath + "game1.dlc");

@@ -92,7 +92,7 @@ public class StartTests
     /// <summary>An AUTH frame from another device.</summary>
     static void LogInElsewhere(int port)
     {
-        using var client = new TcpClient("127.0.0.1", port);
+        using var client = new TcpClient(Settings.Host, port);
         var payload = new ZenDictionary { { "username", "player1234" }, { "password", "123456" } }.ToStream().ToArray();
         var frame = new byte[] { 0, (byte)WarpRequestTypeCode.AUTH, 0, 0, 0, 0, 0, 0, 0, 0, 0, 3 }.Concat(BitConverter.GetBytes(payload.Length).Reverse()).Concat(payload).ToArray();
         client.GetStream().Write(frame);
