@@ -32,6 +32,20 @@ public static class Harness
         return true;
     }
 
+    /// <summary>Player commands, one after the other, with a frame between them.</summary>
+    public static void Do(params string[] commands)
+    {
+        foreach (var command in commands)
+        {
+            Commands.Run(command);
+            FrameLoop.Step(0.02f);
+        }
+    }
+
+    public static string Text(string path) => Commands.Find(path).GetComponent<TMPro.TextMeshProUGUI>().text;
+
+    public static bool Shown(string path) => Commands.Find(path).activeInHierarchy;
+
     /// <summary>What the game logs while act runs.</summary>
     public static string Log(Action act)
     {
@@ -72,19 +86,11 @@ public sealed class Game : IDisposable
     /// <summary>The dialog's text while it is open.</summary>
     public string Dialog => Lobby.dialogCtl.gameObject.activeSelf ? Lobby.dialogCtl.txts[0].text : null;
 
-    /// <summary>Player commands, one after the other, with a frame between them.</summary>
-    public void Do(params string[] commands)
-    {
-        foreach (var command in commands)
-        {
-            Commands.Run(command);
-            FrameLoop.Step(0.02f);
-        }
-    }
+    public void Do(params string[] commands) => Harness.Do(commands);
 
-    public string Text(string path) => Commands.Find(path).GetComponent<TMPro.TextMeshProUGUI>().text;
+    public string Text(string path) => Harness.Text(path);
 
-    public bool Shown(string path) => Commands.Find(path).activeInHierarchy;
+    public bool Shown(string path) => Harness.Shown(path);
 
     public void Until(Func<bool> done, double seconds = 5) => Assert.True(Harness.RunUntil(done, seconds));
 

@@ -18,18 +18,11 @@ public class MiniGame1Tests : IDisposable
 
     public void Dispose() => SceneManager.Reset();
 
-    static void Do(params string[] commands)
-    {
-        foreach (var command in commands)
-        {
-            Commands.Run(command);
-            FrameLoop.Step(0.02f);
-        }
-    }
+    static void Do(params string[] commands) => Harness.Do(commands);
 
-    static string Text(string path) => Commands.Find(Scene + path).GetComponent<TMPro.TextMeshProUGUI>().text;
+    static string Text(string path) => Harness.Text(Scene + path);
 
-    static bool Shown(string path) => Commands.Find(Scene + path).activeInHierarchy;
+    static bool Shown(string path) => Harness.Shown(Scene + path);
 
     static MG1PieceCtl[] Board => Commands.Find(Scene + "Board").GetComponentsInChildren<MG1PieceCtl>();
 
