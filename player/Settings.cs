@@ -1,10 +1,11 @@
 using System;
 using System.IO;
 using System.Text.Json.Nodes;
+using UnityEngine;
 
 /// <summary>
 /// Where the game's server is: the stand-in, started in this process on the host that
-/// settings.json names, with the client's addresses pointed at it.
+/// settings.json names, keeping its accounts in the local data folder, with the client's addresses pointed at it.
 /// </summary>
 public static class Settings
 {
@@ -12,7 +13,8 @@ public static class Settings
 
     public static GameServer StartServer()
     {
-        var server = new GameServer(Host);
+        Directory.CreateDirectory(Application.persistentDataPath);
+        var server = new GameServer(Host, Path.Combine(Application.persistentDataPath, "accounts.json"));
         server.Start();
         WebSocketClient.warp_host = Host;
         WebSocketClient.warp_port = server.TcpPort;

@@ -122,6 +122,8 @@ public class UserInfoCtl : MonoBehaviour {
     void Wc_OnChangePasswordDone(WarpResponseResultCode status) {
         if (status == 0) {
             App.Trace("[RECV] CHANGE PASSWORD", DebugColor.normal);
+            LobbyCtl.Instance.localSavedData["pass"].str = ipfs[1].text;
+            LobbyCtl.Instance.SaveLocalData();
 
             ChangePass(-2);
             LobbyCtl.Instance.dialogCtl.Show("Đổi mật khẩu thành công.", "ĐỒNG Ý", null);

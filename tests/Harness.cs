@@ -11,10 +11,11 @@ using Xunit;
 /// <summary>A fresh engine for each test, its frames, and what it logs.</summary>
 public static class Harness
 {
-    public static void Reset()
+    /// <summary>folder: the local data folder of an earlier run (a restart); a new one when null.</summary>
+    public static void Reset(string folder = null)
     {
         SceneManager.Reset();
-        Application.persistentDataPath = Directory.CreateTempSubdirectory("game").FullName;
+        Application.persistentDataPath = folder ?? Directory.CreateTempSubdirectory("game").FullName;
         WebSocketClient.httpRequest = WebSocketClient.outSideHttpRequest = "http://" + Settings.Host + ":1/";
         Scenes.Register();
     }
@@ -60,15 +61,16 @@ public static class Harness
 
 /// <summary>
 /// The game as the player starts it: the server's stand-in, the scenes, the Loading scene that
-/// brings in the Lobby, and a saved account (none: the registration form opens).
+/// brings in the Lobby, and a saved account (none: the registration form opens, or the one saved
+/// in folder logs in).
 /// </summary>
 public sealed class Game : IDisposable
 {
     public readonly GameServer Server;
 
-    public Game(string user = "player1234", string pass = "123456")
+    public Game(string user = "player1234", string pass = "123456", string folder = null)
     {
-        Harness.Reset();
+        Harness.Reset(folder);
         Server = Settings.StartServer();
         if (user != null)
         {

@@ -63,30 +63,40 @@ public class StartTests
     }
 
     [Fact]
-    public void ProfileShowsMeAndChangesTheAvatarAndThePassword()
+    public void ProfileShowsMeAndChangesTheAvatarAndThePasswordWhichOutliveARestart()
     {
-        using var game = new Game();
-        game.Until(() => game.Lobby.me != null);
-        game.Do("click Lobby/Canvas/Lobby/BtnAvatar");
-        Assert.Equal("ID: 1", game.Text(Info + "Profile/TxtId"));
-        Assert.Equal("93.965", game.Text(Info + "Profile/TxtGold"));
-        Assert.True(game.Shown(Info + "TxtNoMobile"));
+        string folder;
+        using (var game = new Game())
+        {
+            game.Until(() => game.Lobby.me != null);
+            game.Do("click Lobby/Canvas/Lobby/BtnAvatar");
+            Assert.Equal("ID: 1", game.Text(Info + "Profile/TxtId"));
+            Assert.Equal("93.965", game.Text(Info + "Profile/TxtGold"));
+            Assert.True(game.Shown(Info + "TxtNoMobile"));
 
-        game.Do($"click {Info}Profile/BtnChangeAva", $"click {Info}Avatars/m5");
-        game.Until(() => game.Shown(Info + "Profile"));
-        Assert.Equal("m5", Commands.Find(Info + "Profile/ImgAvatar").GetComponent<UnityEngine.UI.Image>().sprite.name);
-        Assert.Equal("m5", game.Server.FindUser("player1234").Avatar);
+            game.Do($"click {Info}Profile/BtnChangeAva", $"click {Info}Avatars/m5");
+            game.Until(() => game.Shown(Info + "Profile"));
+            Assert.Equal("m5", Commands.Find(Info + "Profile/ImgAvatar").GetComponent<UnityEngine.UI.Image>().sprite.name);
+            Assert.Equal("m5", game.Server.FindUser("player1234").Avatar);
 
-        game.Do($"click {Info}Profile/BtnChangePass", $"type {Info}Password/IpfOld 123", $"click {Info}Password/BtnOk");
-        Assert.Equal("Mật khẩu phải dài từ 6 - 20 ký tự", game.Dialog);
-        game.Do($"type {Info}Password/IpfOld 000000", $"type {Info}Password/IpfNew 222222", $"type {Info}Password/IpfNew2 333333", $"click {Info}Password/BtnOk");
-        Assert.Equal("Mật khẩu không khớp", game.Dialog);
-        game.Do($"type {Info}Password/IpfNew2 222222", $"click {Info}Password/BtnOk");
-        game.Until(() => game.Dialog == "Mật khẩu sai. Vui lòng thử lại");
-        Assert.Equal("", Commands.Find(Info + "Password/IpfNew").GetComponent<TMPro.TMP_InputField>().text);
-        game.Do($"type {Info}Password/IpfOld 123456", $"type {Info}Password/IpfNew 222222", $"type {Info}Password/IpfNew2 222222", $"click {Info}Password/BtnOk");
-        game.Until(() => game.Dialog == "Đổi mật khẩu thành công.");
-        Assert.Equal("222222", game.Server.FindUser("player1234").Password);
+            game.Do($"click {Info}Profile/BtnChangePass", $"type {Info}Password/IpfOld 123", $"click {Info}Password/BtnOk");
+            Assert.Equal("Mật khẩu phải dài từ 6 - 20 ký tự", game.Dialog);
+            game.Do($"type {Info}Password/IpfOld 000000", $"type {Info}Password/IpfNew 222222", $"type {Info}Password/IpfNew2 333333", $"click {Info}Password/BtnOk");
+            Assert.Equal("Mật khẩu không khớp", game.Dialog);
+            game.Do($"type {Info}Password/IpfNew2 222222", $"click {Info}Password/BtnOk");
+            game.Until(() => game.Dialog == "Mật khẩu sai. Vui lòng thử lại");
+            Assert.Equal("", Commands.Find(Info + "Password/IpfNew").GetComponent<TMPro.TMP_InputField>().text);
+            game.Do($"type {Info}Password/IpfOld 123456", $"type {Info}Password/IpfNew 222222", $"type {Info}Password/IpfNew2 222222", $"click {Info}Password/BtnOk");
+            game.Until(() => game.Dialog == "Đổi mật khẩu thành công.");
+            Assert.Equal("222222", game.Server.FindUser("player1234").Password);
+            folder = Application.persistentDataPath;
+        }
+        using (var game = new Game(null, folder: folder))
+        {
+            game.Until(() => game.Lobby.me != null);
+            Assert.Equal("m5", game.Lobby.me.avatar);
+            Assert.Equal("93.965", game.Text("Lobby/Canvas/Lobby/TxtGold"));
+        }
     }
 
     /// <summary>An AUTH frame from another device.</summary>

@@ -1,8 +1,10 @@
 // The game server's stand-in (part accounts): the users, the API token, register, login, avatar and password.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Security.Cryptography;
+using System.Text.Json;
 using System.Text.Json.Nodes;
 
 public sealed partial class GameServer
@@ -27,17 +29,29 @@ public sealed partial class GameServer
     readonly Dictionary<string, User> users = new Dictionary<string, User>();
     readonly HashSet<string> tokens = new HashSet<string>();
     readonly Random random = new Random();
+    static readonly JsonSerializerOptions accountsJson = new JsonSerializerOptions { IncludeFields = true };
 
     void RegisterAccounts()
     {
-        AddUser("player1234", "123456", 93965, "m3");
-        AddUser("player5678", "123456", StartingGold, DefaultAvatar);
+        if (accountsFile != null && File.Exists(accountsFile))
+            foreach (var user in JsonSerializer.Deserialize<User[]>(File.ReadAllText(accountsFile), accountsJson)) users[user.Name] = user;
+        else
+        {
+            AddUser("player1234", "123456", 93965, "m3");
+            AddUser("player5678", "123456", StartingGold, DefaultAvatar);
+        }
         posts["api/api-token"] = ApiToken;
         posts["api/register"] = Register;
         On(WarpRequestTypeCode.AUTH, Auth, anonymous: true);
         On(WarpRequestTypeCode.SEND_KEEP_ALIVE, (session, request) => Reply.Ok(), anonymous: true);
         On(WarpRequestTypeCode.UPDATE_AVATAR, UpdateAvatar);
         On(WarpRequestTypeCode.CHANGE_PASS, ChangePass);
+    }
+
+    /// <summary>Writes the accounts to the accounts file, when the server has one.</summary>
+    void SaveAccounts()
+    {
+        if (accountsFile != null) File.WriteAllText(accountsFile, JsonSerializer.Serialize(users.Values, accountsJson));
     }
 
     /// <summary>The user's gold changes by gold, and the user's client hears the new amount (UPDATE_MONEY).</summary>

@@ -50,10 +50,13 @@ public sealed partial class GameServer : IDisposable
     readonly Dictionary<int, (Func<Session, JsonObject, Reply> handle, bool anonymous)> handlers = new Dictionary<int, (Func<Session, JsonObject, Reply>, bool)>();
     readonly List<Session> sessions = new List<Session>();
     TcpListener tcp;
+    /// <summary>The JSON file that keeps the accounts between runs (read here, written after each change); null keeps them in memory.</summary>
+    readonly string accountsFile;
 
-    public GameServer(string host)
+    public GameServer(string host, string accountsFile = null)
     {
         Host = host;
+        this.accountsFile = accountsFile;
         RegisterAccounts();
         RegisterInbox();
         RegisterFreeGold();
@@ -162,6 +165,7 @@ public sealed partial class GameServer : IDisposable
                 Console.Error.WriteLine("GameServer: request " + code + " failed: " + e);
                 reply = Reply.Fail();
             }
+            SaveAccounts();
             session.Send(Frame(new byte[] { 1, (byte)code, (byte)reply.Result, 0, 3 }, reply.Data));
         }
     }

@@ -91,7 +91,11 @@ public sealed partial class GameServer
                 string form = new StreamReader(context.Request.InputStream).ReadToEnd();
                 var request = JsonNode.Parse(Decrypt(HttpUtility.ParseQueryString(form)["data"])).AsObject();
                 JsonObject reply;
-                lock (Gate) reply = post(request);
+                lock (Gate)
+                {
+                    reply = post(request);
+                    SaveAccounts();
+                }
                 body = Encoding.UTF8.GetBytes(Encrypt(reply.ToJsonString(plainJson)));
             }
             else if (context.Request.HttpMethod == "GET")

@@ -129,6 +129,7 @@ public sealed partial class GameServer
             txMatchId++;
             TxNotify(TxRoomEnd);
         }
+        SaveAccounts();
     }
 
     /// <summary>

@@ -84,7 +84,7 @@ namespace UnityEngine
         /// <summary>The bundle version of the player settings.</summary>
         public static string version => "1.0.1";
         public static RuntimePlatform platform => OperatingSystem.IsWindows() ? RuntimePlatform.WindowsPlayer : OperatingSystem.IsMacOS() ? RuntimePlatform.OSXPlayer : RuntimePlatform.LinuxPlayer;
-        public static string persistentDataPath { get; set; } = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "GameClient");
+        public static string persistentDataPath { get; set; } = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create), "GameClient");
         public static string dataPath { get; set; } = Path.Combine(persistentDataPath, "Data");
         public static int targetFrameRate { get; set; } = -1;
 
