@@ -387,8 +387,9 @@ public class FreeGoldCtl : MonoBehaviour
 		if (saved_date != curr_date) //New day
 		{
 			PlayerPrefs.SetString("reward_curr_time", curr_date);
-			PlayerPrefs.SetInt("banner_count", 1);
-			PlayerPrefs.SetInt("video_count", 1);
+			LobbyCtl.Instance.localSavedData["ads"]["banner_count"].i = 1;
+			LobbyCtl.Instance.localSavedData["ads"]["video_count"].i = 1;
+			LobbyCtl.Instance.SaveLocalData();
 			PlayerPrefs.Save();
 
 			return true;

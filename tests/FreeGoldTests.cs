@@ -49,7 +49,7 @@ public class FreeGoldTests
     }
 
     [Fact]
-    public void AWatchedAdSendsItsClaimAndTheButtonsRestAWhile()
+    public void AWatchedAdSendsItsClaimTheButtonsRestAWhileAndANewDayStartsTheCountsAgain()
     {
         using var game = Open();
         WarpResponseResultCode? claim = null;
@@ -59,6 +59,8 @@ public class FreeGoldTests
         Assert.True(video.interactable);
         Assert.Equal("(10)", game.Text(Body + "BtnBannerFull/TxtCount"));
 
+        // the video's limit was reached on an earlier day
+        game.Lobby.localSavedData["ads"]["video_count"].i = 5;
         game.Server.StorePays = true;
         game.Do($"click {Body}BtnBannerFull");
         Assert.False(video.interactable);
@@ -73,7 +75,7 @@ public class FreeGoldTests
         game.Until(() => claim != null);
         Assert.Equal(WarpResponseResultCode.FAIL, claim);
         Assert.Equal(93975, game.Server.FindUser("player1234").Gold);
-        Assert.Equal("(4)", game.Text(Body + "BtnVideo/TxtCount"));
+        Assert.Equal("(3)", game.Text(Body + "BtnVideo/TxtCount"));
     }
 
     [Fact]

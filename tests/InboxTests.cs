@@ -77,17 +77,19 @@ public class InboxTests
     }
 
     [Fact]
-    public void DeletingTheReadOnesSendsOneRequestKeepsTheUnreadAndSendsNothingWhenNoneIsRead()
+    public void DeletingTheReadOnesAfterOneWasDeletedSendsOneRequestKeepsTheUnreadAndSendsNothingWhenNoneIsRead()
     {
         using var game = new Game();
         var sent = Open(game);
         var unread = sent[1];
-        game.Do($"click {Row}[0]", $"click {Full}BtnClose");
+        game.Do($"click {Row}[0]", $"click {Full}BtnClose", $"click {Row}[2]/BtnDelete");
+        game.Until(() => sent.Count == 2);
+        game.Do("click Lobby/Canvas/Dialog/Body/BtnYes");
         string log = Harness.Log(() => game.Do($"click {Body}BtnDeleteRead"));
         Assert.Single(Regex.Matches(log, @"requestType: 50\|"));
         Assert.Equal(1, Rows());
         Assert.Equal(unread.content, game.Text(Row + "/TxtContent"));
-        game.Until(() => sent.Count == 1);
+        game.Until(() => sent.Count == 1 && game.Dialog != null);
         Assert.Same(unread, sent[0]);
 
         game.Do($"click {Body}BtnClose", "click Lobby/Canvas/Lobby/BtnInbox");

@@ -154,6 +154,7 @@ public class SlotTests
         Spin(game, NoWin);
         FrameLoop.Run(1);
         Assert.Equal(93965 - 1000, Gold(game));
+        Assert.Equal("92.965", game.Text("Lobby/Canvas/Lobby/TxtGold"));
 
         game.Do($"click {Pop}LineSelect/Body/BtnNone", $"click {Ui}Footer/BtnSpin", $"click {Ui}Header/BtnHome");
         FrameLoop.Run(1);

@@ -48,12 +48,12 @@ public sealed partial class GameServer
         return new Message { id = ++lastMessageId, senderName = sender, title = title, content = content, createdDate = date.ToString("dd/MM/yyyy HH:mm"), status = status };
     }
 
-    /// <summary>A negative id marks that message read (the reply then carries isRead), a positive one deletes it; an id not in the user's inbox fails the whole request.</summary>
+    /// <summary>A negative id marks that message read (the reply then carries isRead), a positive one deletes it; an id no longer in the user's inbox passes.</summary>
     Reply DeleteMessages(Session session, JsonObject request)
     {
         var inbox = Inbox(session.User);
         var ids = (request["ids"] as JsonArray ?? new JsonArray()).Select(id => (int)id).ToList();
-        if (ids.Count == 0 || !ids.All(id => inbox.Any(m => m.id == Math.Abs(id)))) return Reply.Fail();
+        if (ids.Count == 0) return Reply.Fail();
         foreach (var message in inbox.Where(m => ids.Contains(-m.id))) message.status = 1;
         inbox.RemoveAll(m => ids.Contains(m.id));
         return Reply.Ok(ids.All(id => id < 0) ? new Dictionary<string, object> { ["isRead"] = true } : null);

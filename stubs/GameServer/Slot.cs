@@ -96,7 +96,7 @@ public sealed partial class GameServer
         if (lines.Count == 0) return Reply.Fail();
         if (!free && stake > user.Gold) return new Reply(WarpResponseResultCode.ERR_REQUEST_NOT_ALLOW, new() { ["type"] = SlotSpin });
         if (free) player.FreeSpins[room]--;
-        else user.Gold -= stake;
+        else AddGold(user, -stake);
         slotFunds[room] += stake / 10;
 
         string[] grid = NextSlotGrid ?? Enumerable.Range(0, 15).Select(cell => "icon " + random.Next(1, 8)).ToArray();
