@@ -52,7 +52,7 @@ public class TaiXiuTests
     static string Gold(Game game) => App.FormatMoney(game.Server.FindUser("player1234").Gold);
 
     [Fact]
-    public void OpenShowsTheRoundAndHelpAndCloseBringsBackTheLobbyButtons()
+    public void OpenShowsTheRoundAndHelpAndCloseBringsBackTheLobbyButtonsWithTheRoundsCount()
     {
         using var game = Open();
         Assert.False(game.Shown("Lobby/Canvas/Lobby/MiniGames"));
@@ -61,9 +61,15 @@ public class TaiXiuTests
         Assert.InRange(int.Parse(game.Text(TX + "CountDown")), 15, 20);
         Click(game, "BtnHelp");
         Assert.True(game.Shown(Panel + "Help/Body/TxtRules"));
+        // balancing (4 s) starts while the panel is open
+        Phases(game, 0, 4, 60);
+        game.Until(() => game.Lobby.taiXiuOnMiniGameGroup.countDownText.color == Color.yellow);
+        FrameLoop.Run(2.1f);
         Click(game, "BtnClose");
         Assert.False(game.Shown("Lobby/Canvas/TaiXiu"));
         Assert.True(game.Shown("Lobby/Canvas/Lobby/MiniGames"));
+        Assert.True(game.Shown("Lobby/Canvas/Lobby/MiniGames/BtnTaiXiu/CountDown"));
+        Assert.Equal("02", game.Text("Lobby/Canvas/Lobby/MiniGames/BtnTaiXiu/CountDown"));
     }
 
     [Fact]

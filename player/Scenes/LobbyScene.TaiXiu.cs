@@ -12,7 +12,7 @@ public static partial class LobbyScene
     static partial void AddTaiXiu(Transform canvas, Transform bar, LobbyCtl lobby)
     {
         var tx = Build.Add<TaiXiuCtl>("TaiXiu", canvas);
-        var open = lobby.taiXiuOnMiniGameGroup.GetComponent<Button>().onClick;
+        var open = lobby.miniGameGroup.GetComponentInChildren<Button>().onClick; // BtnTaiXiu
         open.AddPersistentListener(tx.gameObject, nameof(GameObject.SetActive), true);
         open.AddPersistentListener(lobby.miniGameGroup, nameof(GameObject.SetActive), false);
         tx.sprts = Build.Sprites("dice1", "dice2", "dice3", "dice4", "dice5", "dice6", "tai", "xiu", "nan_on", "nan_on_down", "nan_off", "nan_off_down");

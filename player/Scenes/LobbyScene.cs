@@ -26,7 +26,8 @@ public static partial class LobbyScene
         lobby.txtUnreadMessage = Build.Text("TxtUnread", bar, "", false);
         lobby.miniGameGroup = Build.Go("MiniGames", bar);
         var taiXiuButton = Build.Button("BtnTaiXiu", lobby.miniGameGroup.transform);
-        lobby.taiXiuOnMiniGameGroup = taiXiuButton.gameObject.AddComponent<TaiXiuOnMiniGameGroup>();
+        // on the bar, which stays active, so that its count runs on while the Tài Xỉu panel hides the mini games
+        lobby.taiXiuOnMiniGameGroup = bar.gameObject.AddComponent<TaiXiuOnMiniGameGroup>();
         lobby.taiXiuOnMiniGameGroup.countDownText = Build.Text("CountDown", taiXiuButton.transform);
         lobby.taiXiuOnMiniGameGroup.countDownText2 = Build.Text("CountDown2", bar);
         lobby.bannerGoj = Build.Go("Banner", bar, false);
