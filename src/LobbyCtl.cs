@@ -149,8 +149,11 @@ public class LobbyCtl : MonoBehaviour
         OnUserGoldChanging(me.gold);
         if (regCtl.gameObject.activeSelf) regCtl.gameObject.SetActive(false);
 
+        WebSocketClient.Ws.OnNotifyAll -= OnNotifyAll;
         WebSocketClient.Ws.OnNotifyAll += OnNotifyAll;
+        WebSocketClient.Ws.OnUpdatedMoneyDone -= OnUpdatedMoney;
         WebSocketClient.Ws.OnUpdatedMoneyDone += OnUpdatedMoney;
+        WebSocketClient.Ws.OnGetMessagesDone -= OnGetMessage;
         WebSocketClient.Ws.OnGetMessagesDone += OnGetMessage;
         taiXiuOnMiniGameGroup.StartListen();
     }

@@ -1,14 +1,12 @@
 using System;
 using System.Buffers;
 using System.IO;
-using System.Text;
 using MessagePack;
 using MessagePack.Resolvers;
 
 /// <summary>
 /// MessagePack for the socket payloads. Objects go by their public field and property names
-/// (contractless). A payload that is a MessagePack string holding JSON text (what
-/// ZenDictionary.ToStream sends) is read as that JSON.
+/// (contractless).
 /// </summary>
 public static class ZenMessagePack
 {
@@ -21,42 +19,22 @@ public static class ZenMessagePack
 
     /// <summary>
     /// Maps become OBJECT, arrays ARRAY, nil a NULL object. Strings are kept as their plain text,
-    /// without JSON escapes; a top-level string that is JSON text (starts with { or [) is parsed.
-    /// An empty payload gives a NULL object.
+    /// without JSON escapes. An empty payload gives a NULL object.
     /// </summary>
     public static JSONObject DeserializeObject(byte[] data)
     {
         if (data == null || data.Length == 0) return new JSONObject();
         var reader = new MessagePackReader(data);
-        if (reader.NextMessagePackType == MessagePackType.String)
-        {
-            string text = reader.ReadString();
-            string trimmed = text.TrimStart();
-            if (trimmed.StartsWith("{") || trimmed.StartsWith("[")) return new JSONObject(text);
-            return JSONObject.CreateStringObject(text);
-        }
         return Read(ref reader);
     }
 
     /// <summary>
-    /// Typed read; keys without a matching member are ignored. A payload that is a string of JSON
-    /// text, or a JSON/FLAT_STRING content type, is read as JSON. An empty payload gives default.
+    /// Typed read of a MessagePack payload; keys without a matching member are ignored. An empty
+    /// payload gives default.
     /// </summary>
     public static T DeserializeObject<T>(byte[] data, WarpContentTypeCode contentType)
     {
         if (data == null || data.Length == 0) return default(T);
-        if (contentType != WarpContentTypeCode.MESSAGE_PACK)
-        {
-            data = MessagePackSerializer.ConvertFromJson(Encoding.UTF8.GetString(data), options);
-        }
-        else
-        {
-            var reader = new MessagePackReader(data);
-            if (reader.NextMessagePackType == MessagePackType.String)
-            {
-                data = MessagePackSerializer.ConvertFromJson(reader.ReadString(), options);
-            }
-        }
         return MessagePackSerializer.Deserialize<T>(data, options);
     }
 

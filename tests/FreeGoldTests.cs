@@ -55,7 +55,7 @@ public class FreeGoldTests
         WarpResponseResultCode? claim = null;
         WebSocketClient.Ws.OnIAPTopupDone += status => claim = status;
         var video = Commands.Find(Body + "BtnVideo").GetComponent<UnityEngine.UI.Button>();
-        FrameLoop.Run(3);
+        Harness.Run(3);
         Assert.True(video.interactable);
         Assert.Equal("(10)", game.Text(Body + "BtnBannerFull/TxtCount"));
 
@@ -70,7 +70,7 @@ public class FreeGoldTests
         // a store that doesn't pay: the video's claim gets no gold
         game.Server.StorePays = false;
         claim = null;
-        FrameLoop.Run(2);
+        Harness.Run(2);
         game.Do($"click {Body}BtnVideo");
         game.Until(() => claim != null);
         Assert.Equal(WarpResponseResultCode.FAIL, claim);
@@ -84,7 +84,7 @@ public class FreeGoldTests
         using var game = Open();
         WarpResponseResultCode? claim = null;
         WebSocketClient.Ws.OnIAPTopupDone += status => claim = status;
-        FrameLoop.Run(3);
+        Harness.Run(3);
         PlayerPrefs.SetString("reward_curr_time", DateTime.Today.ToString("d"));
         game.Lobby.localSavedData["ads"]["banner_count"].i = 10;
         game.Do($"click {Body}BtnBannerFull");

@@ -76,9 +76,9 @@ public class GoldRushTests
         Open(game);
         game.Do($"click {P}PopFind1/BtnDig");
         game.Until(() => game.Shown(P + "PopFind2"));
-        FrameLoop.Run(1.4f);
+        Harness.Run(1.4f);
         Assert.Null(game.Dialog);
-        FrameLoop.Run(0.2f);
+        Harness.Run(0.2f);
         Assert.Equal(Const.canNotFindOtherPlayer, game.Dialog);
         Assert.True(game.Shown(P + "PopFind1"));
         Assert.Equal("93.965", game.Text(Gold));
@@ -129,7 +129,7 @@ public class GoldRushTests
     public void TheCountdownsEndDigsTheRestAsMissesTheHiderWinsLessTheFeeAndCannotDeleteTheDugStake()
     {
         using var game = Match(0, 9);
-        FrameLoop.Run(300);
+        Harness.Run(300);
         game.Until(() => game.Shown(Board + "/TxtResult"));
         Assert.Equal("BẠN ĐÃ ĐÀO ĐƯỢC 0/5", game.Text(Board + "/TxtResult"));
         Assert.Equal("-500", game.Text(Board + "/TxtLoss"));

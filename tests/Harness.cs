@@ -33,6 +33,13 @@ public static class Harness
         return true;
     }
 
+    /// <summary>Steps frames of 0.02 s until seconds have passed (at timeScale 1).</summary>
+    public static void Run(float seconds)
+    {
+        for (double t = 0; t + 1e-6 < seconds; t += 0.02)
+            FrameLoop.Step(0.02f);
+    }
+
     /// <summary>Player commands, one after the other, with a frame between them.</summary>
     public static void Do(params string[] commands)
     {

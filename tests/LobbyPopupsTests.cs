@@ -96,11 +96,11 @@ public class LobbyPopupsTests
         Assert.Equal(Defaults, game.Text(C + "Lobby/HeadLine/Txt"));
         var txt = Commands.Find(C + "Lobby/HeadLine/Txt").transform;
         float start = txt.localPosition.x, half = (845 + txt.GetComponent<TextMeshProUGUI>().preferredWidth / 2) / 2;
-        FrameLoop.Run(5);
+        Harness.Run(5);
         float later = txt.localPosition.x;
         // 20 s from +x to -x: a quarter of the way (x / 2) in 5 s
         Assert.InRange(start - later, half - 5, half + 5);
-        FrameLoop.Run(20);
+        Harness.Run(20);
         Assert.InRange(txt.localPosition.x, later - 5, later + 5);
 
         Get<HeadLineCtl>("Lobby/HeadLine").FillData(new List<string> { "Nạp thẻ x2", "Sự kiện mới" });
@@ -119,11 +119,11 @@ public class LobbyPopupsTests
         game.Until(() => Banners().Skip(1).All(i => i.sprite != null));
         Assert.Equal(new[] { "banner_default", img + "banner1.png", img + "banner2.png" }, Banners().Select(i => i.sprite.name));
         Assert.Equal("banner_default", BannerShown());
-        FrameLoop.Run(10);
+        Harness.Run(10);
         Assert.Equal("banner_default", BannerShown());
-        FrameLoop.Run(5);
+        Harness.Run(5);
         Assert.Equal(img + "banner1.png", BannerShown());
-        FrameLoop.Run(5);
+        Harness.Run(5);
         Assert.Equal(img + "banner2.png", BannerShown());
         Assert.Contains("OpenURL: " + game.Server.HttpBase + "ext/event2", Harness.Log(() => game.Do($"click {C}Lobby/Banner/Img(Clone)[1]")));
 
@@ -173,9 +173,9 @@ public class LobbyPopupsTests
         game.Until(() => game.Shown(C + "NotifyAll"));
         Assert.Equal("Chúc mừng tài khoản <color=yellow>player5678</color> nổ hũ game <color=yellow>Slot</color> trị giá <color=yellow>12.345.678</color> GOLD", game.Text(C + "NotifyAll/Body/TxtContent"));
         var notify = Get<NotifyAllCtl>("NotifyAll");
-        FrameLoop.Run(1);
+        Harness.Run(1);
         Assert.Equal(notify.targetPos.position.y, notify.body.position.y);
-        FrameLoop.Run(4.5f);
+        Harness.Run(4.5f);
         Assert.Equal(notify.startPos.position.y, notify.body.position.y);
     }
 
@@ -186,22 +186,22 @@ public class LobbyPopupsTests
         long[] Pots() => new[] { 1, 2, 3 }.Select(i => long.Parse(game.Text(C + "AllPot/Body/TxtPot" + i).Replace(".", ""))).ToArray();
         game.Do($"click {C}Lobby/BtnPot");
         Assert.False(game.Lobby.bannerGoj.activeSelf);
-        FrameLoop.Run(1);
+        Harness.Run(1);
         var counting = Pots();
-        FrameLoop.Run(2.5f);
+        Harness.Run(2.5f);
         var small = Pots();
         Assert.All(counting.Zip(small), p => Assert.True(p.First < p.Second));
         Assert.All(small, v => Assert.InRange(v, 500000, 760000));
 
         game.Do($"click {C}AllPot/Body/Tab10K");
-        FrameLoop.Run(3.5f);
+        Harness.Run(3.5f);
         Assert.All(Pots(), v => Assert.InRange(v, 50000000, 76000000));
         Assert.Equal(("tab_off", "tab_on"), (Sprite("AllPot/Body/Tab100"), Sprite("AllPot/Body/Tab10K")));
 
         game.Do($"click {C}AllPot/Body/BtnClose");
         Assert.True(game.Lobby.bannerGoj.activeSelf);
         game.Do($"click {C}Lobby/BtnPot");
-        FrameLoop.Run(3.5f);
+        Harness.Run(3.5f);
         Assert.True(game.Shown(C + "AllPot/Body"));
         Assert.All(Pots().Zip(small), p => Assert.True(p.First >= p.Second));
     }
@@ -212,12 +212,12 @@ public class LobbyPopupsTests
         using var game = new Game();
         const string soon = C + "Lobby/ComingSoon";
         game.Do($"click {C}Lobby/BtnComingSoon");
-        FrameLoop.Run(1.5f);
+        Harness.Run(1.5f);
         Commands.Find(soon).SetActive(false);
         game.Do($"click {C}Lobby/BtnComingSoon");
-        FrameLoop.Run(1);
+        Harness.Run(1);
         Assert.True(game.Shown(soon));
-        FrameLoop.Run(1.1f);
+        Harness.Run(1.1f);
         Assert.False(game.Shown(soon));
     }
 

@@ -42,7 +42,7 @@ public class MiniGame1Tests : IDisposable
         foreach (var piece in path.Skip(1))
             commands.AddRange(new[] { "enter " + PathOf(piece), "exit " + PathOf(piece) });
         Do(commands.Append("release").ToArray());
-        FrameLoop.Run(0.8f);
+        Harness.Run(0.8f);
     }
 
     static MG1PieceCtl[] Named(string name, params (int x, int y)[] cells) =>
@@ -80,9 +80,9 @@ public class MiniGame1Tests : IDisposable
         Assert.Equal(4, Score);
         var board = Commands.Find(Scene + "Board").transform;
         Assert.Equal(new[] { "LineH(Clone)" }, Enumerable.Range(0, board.childCount).Select(board.GetChild).Where(t => t.name.StartsWith("Line")).Select(t => t.name));
-        FrameLoop.Run(0.7f);
+        Harness.Run(0.7f);
         Assert.All(pair, p => Assert.True(p.gameObject.activeSelf));
-        FrameLoop.Run(0.1f);
+        Harness.Run(0.1f);
         Assert.All(pair, p => Assert.False(p.gameObject.activeSelf));
         Assert.DoesNotContain(Enumerable.Range(0, board.childCount).Select(board.GetChild), t => t.name.StartsWith("Line"));
         Assert.Equal(24, Board.Select(p => (p.PieceX, p.PieceY)).Distinct().Count());
@@ -109,7 +109,7 @@ public class MiniGame1Tests : IDisposable
         var targets = new[] { 60, 120, 240, 480, 720 };
         while (Score < 720)
         {
-            FrameLoop.Run(5);
+            Harness.Run(5);
             Assert.NotEqual("02:00", Text("Hud/TxtTime"));
             int before = targets.Count(t => Score >= t);
             Swipe(Named("X", snake));
@@ -122,13 +122,13 @@ public class MiniGame1Tests : IDisposable
     [Fact]
     public void TheTimerStartsWithPlayAndItsEndShowsTheScore()
     {
-        FrameLoop.Run(125);
+        Harness.Run(125);
         Assert.False(Shown("PopGameOver"));
         Do($"click {Scene}PopStart/BtnPlay");
-        FrameLoop.Run(119.5f);
+        Harness.Run(119.5f);
         Assert.Equal("00:01", Text("Hud/TxtTime"));
         Assert.False(Shown("PopGameOver"));
-        FrameLoop.Run(1);
+        Harness.Run(1);
         Assert.Equal("0:00", Text("Hud/TxtTime"));
         Assert.Equal("Score: 0", Text("PopGameOver/TxtScore"));
         Do($"click {Scene}PopGameOver/BtnAgain");

@@ -1,8 +1,10 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using MessagePack;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -10,7 +12,7 @@ using Xunit;
 /// <summary>The captured AUTH frame's decoder, and the rules the network layer rests on.</summary>
 public class NetworkTests
 {
-    static byte[] Payload(ZenDictionary data) => data.ToStream().ToArray();
+    static byte[] Payload(Dictionary<string, object> data) => ZenMessagePack.SerializeObject(data).ToArray();
 
     static byte[] Response(WarpRequestTypeCode code, int result, byte[] payload) =>
         new byte[] { 1, (byte)code, (byte)result, 0, 3 }.Concat(BitConverter.GetBytes(payload.Length).Reverse()).Concat(payload).ToArray();
@@ -31,7 +33,7 @@ public class NetworkTests
         var log = Harness.Log(() =>
         {
             SceneManager.LoadScene("Test");
-            FrameLoop.Run(0.1f);
+            Harness.Run(0.1f);
         });
         Assert.Contains("payLoadSize 532", log);
         Assert.Contains("\"sessionid\":2052977892", log);
@@ -48,10 +50,10 @@ public class NetworkTests
         ws.OnFeedbackDone += status => feedback = status;
         ws.OnWorldChat += data => chat = data["message"].str;
 
-        ws.ResponseData(Response(WarpRequestTypeCode.FEEDBACK, (int)WarpResponseResultCode.SUCCESS, Payload(new ZenDictionary { { "z", 1 } })));
+        ws.ResponseData(Response(WarpRequestTypeCode.FEEDBACK, (int)WarpResponseResultCode.SUCCESS, Payload(new Dictionary<string, object> { ["z"] = 1 })));
         Assert.Equal(WarpResponseResultCode.SUCCESS, feedback);
 
-        var frame = Notify(WarpNotifyTypeCode.WORLD_CHAT_NOTIFICATION, Payload(new ZenDictionary { { "message", "xin chào" } }));
+        var frame = Notify(WarpNotifyTypeCode.WORLD_CHAT_NOTIFICATION, Payload(new Dictionary<string, object> { ["message"] = "xin chào" }));
         ws.ResponseData(frame.Take(6).ToArray());
         Assert.Null(chat);
         ws.ResponseData(frame.Skip(6).ToArray());
@@ -96,7 +98,8 @@ public class NetworkTests
         var header = Read(server, 16);
         Assert.Equal(new byte[] { 0, (byte)WarpRequestTypeCode.FEEDBACK, 1, 2, 3, 4, 0, 0, 0, 0, 0, (byte)WarpContentTypeCode.MESSAGE_PACK }, header.Take(12));
         int length = BitConverter.ToInt32(header.Skip(12).Reverse().ToArray(), 0);
-        var payload = ZenMessagePack.DeserializeObject(Read(server, length));
+        // the payload is the request's JSON text as a MessagePack string (ZenDictionary.ToStream)
+        var payload = new JSONObject(MessagePackSerializer.Deserialize<string>(Read(server, length)));
         Assert.Equal("hay", payload["content"].str);
     }
 
@@ -107,7 +110,7 @@ public class NetworkTests
         int timeOuts = 0;
         ws.Send(WarpRequestTypeCode.GET_MESSAGES, null, () => timeOuts++, 1f);
         ws.Send(WarpRequestTypeCode.GET_MESSAGES, null, () => timeOuts++, 1f);
-        FrameLoop.Run(1.1f);
+        Harness.Run(1.1f);
         Assert.Equal(1, timeOuts);
         ws.Send(WarpRequestTypeCode.GET_MESSAGES, null);
 
@@ -118,19 +121,5 @@ public class NetworkTests
         server.ReceiveTimeout = 200;
         Read(server, BitConverter.ToInt32(second.Skip(12).Reverse().ToArray(), 0));
         Assert.Throws<SocketException>(() => Read(server, 1));
-    }
-
-    [Fact]
-    public void MoneyHasDotsAndTheHttpFieldRoundTrips()
-    {
-        Assert.Equal("100.000", App.FormatMoney(100000));
-        Assert.Equal("1.234.567", App.FormatMoney(1234567L));
-        Assert.Equal("950", App.FormatMoney(950));
-        var text = "{\"user\":\"Thẻ tạm hết\"}";
-        byte[] key = new byte[32], iv = new byte[16];
-        key[0] = iv[0] = 7;
-        var cipher = App.EncryptString(text, key, iv);
-        Assert.NotEqual(text, cipher);
-        Assert.Equal(text, App.DecryptString(cipher, key, iv));
     }
 }

@@ -48,7 +48,7 @@ public class PaymentsTests
         using var game = Open(null);
         game.Lobby.GameConfig = new JSONObject("{\"custom_recharge\":{\"list_to_show\":[\"CARD\",\"GIFTCODE\"]}}");
         game.Do("click Lobby/Canvas/Lobby/BtnRecharge");
-        Assert.Equal(0, Commands.Find(R + "Tabs/CARD").transform.GetSiblingIndex());
+        Assert.Equal("CARD", Commands.Find(R + "Tabs").transform.GetChild(0).name);
         Assert.True(game.Shown(R + "CARD") && game.Shown(R + "Tabs/GIFTCODE"));
         Assert.False(game.Shown(R + "GIFTCODE"));
         game.Until(() => game.Shown(Card + "Tabs/VINAPHONE/On"));
@@ -155,12 +155,12 @@ public class PaymentsTests
         game.Do(Yes, $"click {Egg}Telcos/Telco(Clone)[2]", $"click {Egg}Values/Value(Clone)[0]", $"click {Egg}Egg[1]");
         game.Until(() => State("Egg[1]").Contains("EggBreak"));
         game.Until(() => game.Text("Lobby/Canvas/Lobby/TxtGold") == "81.965");
-        FrameLoop.Run(2.6f);
+        Harness.Run(2.6f);
         Assert.True(game.Shown(Egg + "Egg[1]/Card"));
         Assert.StartsWith("Đổi thẻ thành công!\nThẻ Vinaphone 10.000 VNĐ", game.Dialog);
         game.Do(Yes, $"click {Egg}Egg[2]");
         Assert.StartsWith("Vui lòng chờ ", game.Dialog);
-        FrameLoop.Run(10);
+        Harness.Run(10);
         Assert.Contains("state: Nor", State("Egg[1]"));
         Assert.False(game.Shown(Egg + "Egg[1]/Card"));
     }
@@ -174,7 +174,7 @@ public class PaymentsTests
             game.Until(() => Clones(Egg + "Values") == 4);
             game.Do($"click {Egg}Egg[0]");
             game.Until(() => State("Egg[0]").Contains("EggBreak"));
-            FrameLoop.Run(2.6f);
+            Harness.Run(2.6f);
             Assert.Equal("12.000", game.Text(Egg + "Egg[0]/TxtMoney"));
             Assert.True(game.Shown(Egg + "Egg[0]/TxtMoney"));
             Assert.Null(game.Dialog);

@@ -20,7 +20,7 @@ public class SlotTests
         game.Until(() => game.Lobby.me != null);
         game.Do("click Lobby/Canvas/Lobby/BtnSlot");
         game.Until(() => SceneManager.GetActiveScene().name == "Game1");
-        FrameLoop.Run(3.1f);
+        Harness.Run(3.1f);
         return game;
     }
 
@@ -30,7 +30,7 @@ public class SlotTests
         var room = Const.currentRoom;
         game.Do($"click {Ui}Footer/BtnBet", $"click {Pop}BetSelect/Body/Btn" + (value == 0 ? "Try" : value.ToString()));
         if (value > 0) game.Until(() => Const.currentRoom != room);
-        FrameLoop.Run(3.1f);
+        Harness.Run(3.1f);
     }
 
     /// <summary>Spins once the next grid is set (null: a random one) and lets the reels stop.</summary>
@@ -39,7 +39,7 @@ public class SlotTests
         game.Server.NextSlotGrid = Grid(grid);
         game.Do($"click {Ui}Footer/BtnSpin");
         game.Until(() => !Commands.Find(Ui + "Footer/BtnBet").GetComponent<Button>().interactable);
-        FrameLoop.Run(5.1f);
+        Harness.Run(5.1f);
     }
 
     static string[] Grid(string rows) => rows?.Where(char.IsDigit).Select(n => "icon " + n).ToArray();
@@ -89,7 +89,7 @@ public class SlotTests
         Assert.Equal("CHƠI THỬ", game.Text(Ui + "Footer/TxtBet"));
         Spin(game, null);
         Assert.Contains(Enumerable.Range(1, 20), line => game.Shown(Ui + "Reels/Rs" + line));
-        FrameLoop.Run(3);
+        Harness.Run(3);
         Assert.NotEqual("0", game.Text(Ui + "Footer/TxtWin"));
         Assert.Equal("93.965", game.Text(Ui + "Header/TxtGold"));
         Assert.Equal(93965, Gold(game));
@@ -107,12 +107,12 @@ public class SlotTests
         game.Do($"click {Ui}Footer/BtnSpin");
         game.Until(() => game.Text(Ui + "Header/TxtGold") == "91.965");
         game.Do($"click {Ui}Header/BtnHome");
-        FrameLoop.Run(5.1f);
+        Harness.Run(5.1f);
         Assert.True(SceneManager.GetSceneByName("Game1").isLoaded);
         Assert.Equal(new[] { "icon1_dark", "icon3_dark", "icon4" }, Net(0).OrderBy(n => n));
         Assert.Equal(3, Enumerable.Range(0, 5).Sum(column => Net(column).Count(name => !name.EndsWith("_dark"))));
         Assert.True(game.Shown(Ui + "Reels/Rs1") && game.Shown(Pop + "WinPopup"));
-        FrameLoop.Run(3);
+        Harness.Run(3);
         Assert.Equal("400", game.Text(Ui + "Footer/TxtWin"));
         Assert.Equal("92.365", game.Text(Ui + "Header/TxtGold"));
         Assert.Equal("92.365", game.Text("Lobby/Canvas/Lobby/TxtGold"));
@@ -152,12 +152,12 @@ public class SlotTests
         Assert.Equal("line_off", Commands.Find(Ui + "Lines/Line1").GetComponent<Image>().sprite.name);
 
         Spin(game, NoWin);
-        FrameLoop.Run(1);
+        Harness.Run(1);
         Assert.Equal(93965 - 1000, Gold(game));
         Assert.Equal("92.965", game.Text("Lobby/Canvas/Lobby/TxtGold"));
 
         game.Do($"click {Pop}LineSelect/Body/BtnNone", $"click {Ui}Footer/BtnSpin", $"click {Ui}Header/BtnHome");
-        FrameLoop.Run(1);
+        Harness.Run(1);
         Assert.True(Commands.Find(Ui + "Footer/BtnBet").GetComponent<Button>().interactable);
         Assert.True(SceneManager.GetSceneByName("Game1").isLoaded);
         Assert.Equal(93965 - 1000, Gold(game));
@@ -179,13 +179,13 @@ public class SlotTests
 
         game.Do($"click {Pop}GoldRush/Body/Chest2");
         game.Until(() => game.Text(Pop + "GoldRush/Body/TxtRemain") == "3");
-        FrameLoop.Run(60);
+        Harness.Run(60);
         Assert.Equal("01:00", game.Text(Pop + "GoldRush/Body/TxtTime"));
         Assert.True(Gold(game) > 89965);
-        FrameLoop.Run(61);
+        Harness.Run(61);
         game.Until(() => !game.Shown(Pop + "GoldRush"));
         Assert.True(game.Shown(Pop + "Bonus"));
-        FrameLoop.Run(3.1f);
+        Harness.Run(3.1f);
         Assert.Equal(App.FormatMoney(Gold(game) - 89965), game.Text(Pop + "Bonus/Body/TxtWin"));
         Assert.Equal(App.FormatMoney(Gold(game)), game.Text("Lobby/Canvas/Lobby/TxtGold"));
     }
@@ -198,7 +198,7 @@ public class SlotTests
         Spin(game, Jackpot);
         Assert.True(game.Shown(Pop + "PotBreak"));
         Assert.Equal("500.000", game.Text(Ui + "Header/TxtChest"));
-        FrameLoop.Run(3.1f);
+        Harness.Run(3.1f);
         Assert.Equal("510.200", game.Text(Pop + "PotBreak/Body/TxtWin"));
 
         const string Row = "Body/Rows/Row(Clone)/";

@@ -64,7 +64,7 @@ public class TaiXiuTests
         // balancing (4 s) starts while the panel is open
         Phases(game, 0, 4, 60);
         game.Until(() => game.Lobby.taiXiuOnMiniGameGroup.countDownText.color == Color.yellow);
-        FrameLoop.Run(2.1f);
+        Harness.Run(2.1f);
         Click(game, "BtnClose");
         Assert.False(game.Shown("Lobby/Canvas/TaiXiu"));
         Assert.True(game.Shown("Lobby/Canvas/Lobby/MiniGames"));
@@ -244,10 +244,10 @@ public class TaiXiuTests
         Phases(game, 12, 0, 0);
         game.Until(() => text.color == Color.white);
         Assert.Equal("12", text.text);
-        FrameLoop.Run(3.1f);
+        Harness.Run(3.1f);
         Assert.Equal("09", text.text);
         Assert.True(text.transform.localScale.x > 1);
-        FrameLoop.Run(9);
+        Harness.Run(9);
         Assert.False(text.gameObject.activeSelf);
         Assert.False(game.Lobby.taiXiuOnMiniGameGroup.countDownText2.gameObject.activeSelf);
     }

@@ -98,7 +98,7 @@ public sealed partial class GameServer
 
     /// <summary>
     /// Logs the connection in; the user's older connection gets NOTIFY_SESSION_EXPIRED and is
-    /// logged out. The reply has the shape of a captured AUTH reply (src/Test.cs).
+    /// logged out. The reply's desc carries the user's fields that the client reads (UserData).
     /// </summary>
     Reply Auth(Session session, JsonObject request)
     {
@@ -112,25 +112,10 @@ public sealed partial class GameServer
         }
         session.User = user;
         session.Id = (uint)random.NextInt64(1, uint.MaxValue);
-        var properties = new Dictionary<string, object>
-        {
-            ["user_bet_prev"] = 0,
-            ["client_platform"] = Str(request, "platform"),
-            ["client_version"] = Str(request, "client_version"),
-            ["user_bet"] = 0,
-        };
         var desc = new Dictionary<string, object>
         {
-            ["id"] = user.Id, ["username"] = user.Name, ["order"] = 0, ["seatOrder"] = 0, ["owner"] = false,
-            ["sessionId"] = session.Id, ["isPlayer"] = false, ["remainCardCount"] = 0, ["chipChange"] = 0,
-            ["displayName"] = user.DisplayName, ["email"] = null, ["mobile"] = user.Mobile, ["address"] = null,
-            ["avatar"] = user.Avatar, ["faceBookId"] = null, ["lobbyId"] = 0, ["gender"] = 0, ["koin"] = 0,
-            ["gold"] = user.Gold, ["exp"] = 0, ["expTarget"] = 0, ["level"] = 0, ["allLevel"] = 0, ["win"] = 0,
-            ["loss"] = 0, ["draw"] = 0, ["providerCode"] = Str(request, "provider_code"), ["online"] = true,
-            ["isReady"] = false, ["extra"] = new Dictionary<string, object>(), ["isFirstLoginToday"] = false,
-            ["expired"] = false, ["kicked"] = false, ["link_fb"] = false, ["link_acc"] = false,
-            ["isFirstPurchase"] = false, ["isLikeReward"] = false, ["isRateReward"] = false,
-            ["properties"] = properties, ["playedCards"] = new object[0], ["acquiredCards"] = new object[0],
+            ["id"] = user.Id, ["username"] = user.Name, ["displayName"] = user.DisplayName, ["gold"] = user.Gold,
+            ["mobile"] = user.Mobile, ["avatar"] = user.Avatar,
         };
         return Reply.Ok(new Dictionary<string, object> { ["sessionid"] = session.Id, ["desc"] = desc });
     }

@@ -76,13 +76,6 @@ namespace UnityEngine
             Input.EndFrame();
         }
 
-        /// <summary>Steps frames of deltaTime until seconds have passed (at timeScale 1).</summary>
-        public static void Run(float seconds, float deltaTime = 0.02f)
-        {
-            for (double t = 0; t + 1e-6 < seconds; t += deltaTime)
-                Step(deltaTime);
-        }
-
         // Sums of float frame times drift; a microsecond of slack keeps "1 s after 50 frames of 0.02" on time.
         internal static bool Reached(double due) => Time.now + 1e-6 >= due;
 

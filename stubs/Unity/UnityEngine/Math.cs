@@ -108,7 +108,6 @@ namespace UnityEngine
     {
         static System.Random random = new System.Random();
 
-        public static void InitState(int seed) => random = new System.Random(seed);
         public static float value => (float)random.NextDouble();
         /// <summary>max excluded.</summary>
         public static int Range(int minInclusive, int maxExclusive) => minInclusive < maxExclusive ? random.Next(minInclusive, maxExclusive) : minInclusive;

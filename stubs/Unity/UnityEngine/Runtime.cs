@@ -36,7 +36,6 @@ namespace UnityEngine
     {
         static readonly bool[] held = new bool[3], downNext = new bool[3], upNext = new bool[3], down = new bool[3], up = new bool[3];
 
-        public static bool GetMouseButton(int button) => held[button];
         public static bool GetMouseButtonDown(int button) => down[button];
         public static bool GetMouseButtonUp(int button) => up[button];
 
@@ -146,7 +145,6 @@ namespace UnityEngine
     public static class Debug
     {
         public static void Log(object message) => Console.WriteLine("[Log] " + message);
-        public static void LogWarning(object message) => Console.WriteLine("[Warning] " + message);
         public static void LogError(object message) => Console.WriteLine("[Error] " + message);
         public static void LogException(Exception exception) => Console.WriteLine("[Exception] " + exception);
     }

@@ -27,7 +27,6 @@ namespace UnityEngine.Networking
         public bool isNetworkError => job != null && job.isDone && job.networkError;
         public bool isHttpError => job != null && job.isDone && job.code >= 400;
         public string error => job?.isDone == true ? job.error : null;
-        public long responseCode => job?.isDone == true ? job.code : -1;
     }
 
     public class DownloadHandler

@@ -20,7 +20,6 @@ namespace UnityEngine.SceneManagement
 
         public string name => data?.name;
         public bool isLoaded => data != null && data.loaded;
-        public bool IsValid() => isLoaded;
         public GameObject[] GetRootGameObjects() => data.roots.Select(t => t.gameObject).ToArray();
     }
 
