@@ -5,7 +5,8 @@ using UnityEngine;
 
 /// <summary>
 /// Where the game's server is: the stand-in, started in this process on the host that
-/// settings.json names, keeping its accounts in the local data folder, with the client's addresses pointed at it.
+/// settings.json names, keeping its accounts in the local data folder, with the client's
+/// addresses pointed at it.
 /// </summary>
 public static class Settings
 {

@@ -612,8 +612,8 @@ public class TaiXiuCtl : MonoBehaviour
 
 
 
-        // Side index 0 is TÀI (sum above 10) and 1 is XỈU, the same order as taiXiuImg; the pot
-        // indexes run the other way (XỈU first). Faces 4, 5, 3 give 12, so side 0. The bowl waits 7 s in NAN mode so the player
+        // Side index 0 is TÀI (sum above 10) and 1 is XỈU, the same order as taiXiuImg (the pots run
+        // XỈU first). Faces 4, 5, 3 give 12, so side 0. The bowl waits 7 s in NAN mode so the player
         // can drag it, otherwise 1 s.
         threadHideBowl = HideBowl(isNan ? 7f : 1f, data[0] + data[1] + data[2] > 10 ? 0 : 1, data[0] + data[1] + data[2]);
         StartCoroutine(threadHideBowl);
