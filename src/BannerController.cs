@@ -10,7 +10,7 @@ public class BannerController : MonoBehaviour {
     bool isLoaded = false;
     int             currentId = 0;
     System.Collections.Generic.List<Image> spawedList = new System.Collections.Generic.List<Image> ();
-    void Start () {
+    void Awake () {
         imgToSpawn.gameObject.SetActive (false);
         spawedList.Add (oriImg);
     }

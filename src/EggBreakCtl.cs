@@ -59,7 +59,7 @@ public class EggBreakCtl : MonoBehaviour {
             return;
         }
         System.DateTime time = System.DateTime.Now;
-        long currentTime = time.Hour*3600 + time.Minute*60 + time.Second;
+        long currentTime = time.Ticks / System.TimeSpan.TicksPerSecond;
         if (currentTime - this.time < 15) {
             LobbyCtl.Instance.dialogCtl.Show ("Vui lòng chờ " + (15 - currentTime + this.time) + " giây nữa để tới lượt mở tiếp theo.", "ĐỒNG Ý");
             return;

@@ -164,6 +164,7 @@ public class ExchangeCtl : MonoBehaviour
 		if (www.isNetworkError || www.isHttpError)
 		{
 			App.Trace("Error when load exchange his: " + www.error, DebugColor.red);
+			LobbyCtl.Instance.ShowLoadingIcon(false);
 			LobbyCtl.Instance.dialogCtl.Show("Đã xảy ra lỗi. Vui lòng thử lại sau", "ĐỒNG Ý");
 		}
 		else

@@ -116,6 +116,12 @@ public class FreeGoldCtl : MonoBehaviour
 			ADS_VIDEO_ID = VIDEO_ID[0];
 			ADS_BANNER_FULL_ID = BANNER_ID[0];
 		}
+		else
+		{
+			ADS_APP_ID = APP_ID[1];
+			ADS_VIDEO_ID = VIDEO_ID[1];
+			ADS_BANNER_FULL_ID = BANNER_ID[1];
+		}
 		MobileAds.Initialize(ADS_APP_ID);
 
 		AdsVideo = RewardBasedVideoAd.Instance; //Video
@@ -157,8 +163,6 @@ public class FreeGoldCtl : MonoBehaviour
 	{
 		App.Trace("HandleRewardBasedVideoFailedToLoad event received with message: "
 						 + args.Message);
-
-		Invoke("_HandleRewardBasedVideoFailedToLoad", 1);
 	}
 
 	void _HandleRewardBasedVideoFailedToLoad()

@@ -173,8 +173,11 @@ public class InboxCtl : MonoBehaviour
 
             btns[1].onClick.AddListener(() =>
             {
-                // The row is only hidden. It stays in spawnedObjs and messagesData.
+                // The row is only hidden. Its message stays in messagesData, counted as read, so the
+                // unread-only redraw and the lobby's unread count leave it out.
                 goj.SetActive(false);
+                this.messagesData["messages"][ii]["status"].i = 1;
+                LobbyCtl.Instance.OnGetMessage(messagesData);
                 var ids = new List<string>();
                 ids.Add(data["messages"][ii]["id"].i.ToString());
                 SocketRequest.DeleteMessages(ids);

@@ -64,6 +64,8 @@ public class TopUpCardCtl : MonoBehaviour
         if (www.isNetworkError || www.isHttpError)
         {
             App.Trace("Error while get recharge config " + www.error, DebugColor.red);
+            LobbyCtl.Instance.ShowLoadingIcon(false);
+            LobbyCtl.Instance.dialogCtl.Show("Đã xảy ra lỗi, vui lòng thử lại sau");
         }
         else
         {
@@ -186,6 +188,8 @@ public class TopUpCardCtl : MonoBehaviour
         if (www.isNetworkError || www.isHttpError)
         {
             App.Trace(www.error);
+            LobbyCtl.Instance.ShowLoadingIcon(false);
+            LobbyCtl.Instance.dialogCtl.Show("Đã xảy ra lỗi. Vui lòng thử lại sau!");
         }
         else
         {

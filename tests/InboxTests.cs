@@ -64,7 +64,7 @@ public class InboxTests
     }
 
     [Fact]
-    public void DeletingOneHidesItsRowAndConfirms()
+    public void DeletingAnUnreadOneHidesItsRowForGoodLowersTheUnreadCountAndConfirms()
     {
         using var game = new Game();
         var sent = Open(game);
@@ -74,6 +74,9 @@ public class InboxTests
         game.Until(() => game.Dialog == "Đã xóa tin nhắn...");
         Assert.DoesNotContain(sent, m => m.id == id);
         Assert.Equal(2, sent.Count);
+        Assert.Equal("1", game.Text("Lobby/Canvas/Lobby/TxtUnread"));
+        game.Do("click Lobby/Canvas/Dialog/Body/BtnYes", $"click {Body}BtnDeleteRead");
+        Assert.Equal(1, Rows());
     }
 
     [Fact]

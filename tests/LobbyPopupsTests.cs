@@ -119,13 +119,13 @@ public class LobbyPopupsTests
         game.Until(() => Banners().Skip(1).All(i => i.sprite != null));
         Assert.Equal(new[] { "banner_default", img + "banner1.png", img + "banner2.png" }, Banners().Select(i => i.sprite.name));
         Assert.Equal("banner_default", BannerShown());
-        Harness.Run(10);
-        Assert.Equal("banner_default", BannerShown());
         Harness.Run(5);
         Assert.Equal(img + "banner1.png", BannerShown());
         Harness.Run(5);
         Assert.Equal(img + "banner2.png", BannerShown());
         Assert.Contains("OpenURL: " + game.Server.HttpBase + "ext/event2", Harness.Log(() => game.Do($"click {C}Lobby/Banner/Img(Clone)[1]")));
+        Harness.Run(5);
+        Assert.Equal("banner_default", BannerShown());
 
         game.Server.Config["custom_event_banner"][1]["img_link"] = game.Server.HttpBase + "none.png";
         Restart(game);

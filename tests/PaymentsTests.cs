@@ -14,6 +14,9 @@ public class PaymentsTests
         return Enumerable.Range(0, t.childCount).Count(i => t.GetChild(i).gameObject.activeSelf && t.GetChild(i).name.EndsWith("(Clone)"));
     }
 
+    /// <summary>The HTTP API can't be reached from now on.</summary>
+    static void CutHttp() => WebSocketClient.outSideHttpRequest = "http://" + Settings.Host + ":1/";
+
     static string State(string egg) => Commands.Find(Egg + egg).GetComponent<Animator>().ToString();
 
     static Game Open(string button)
@@ -94,6 +97,21 @@ public class PaymentsTests
         game.Do($"click {Card}BtnHis");
         game.Until(() => Clones(Card + "His") == 2);
         Assert.Equal("Nạp thẻ thành công. Tài khoản được cộng 20.000 GOLD.", game.Text(Card + "His/Row(Clone)[0]/Txt[5]"));
+
+        CutHttp();
+        game.Do(Yes, $"click {Card}His/BtnClose", $"click {Card}BtnTopUp");
+        game.Until(() => game.Dialog == "Đã xảy ra lỗi. Vui lòng thử lại sau!");
+        Assert.False(game.Lobby.loadingIcon.activeSelf);
+    }
+
+    [Fact]
+    public void ACardConfigThatCannotBeLoadedHidesTheLoadingIconAndSaysSo()
+    {
+        using var game = Open("BtnRecharge");
+        CutHttp();
+        game.Do($"click {R}Tabs/CARD");
+        game.Until(() => game.Dialog == "Đã xảy ra lỗi, vui lòng thử lại sau");
+        Assert.False(game.Lobby.loadingIcon.activeSelf);
     }
 
     [Fact]
@@ -141,6 +159,10 @@ public class PaymentsTests
         game.Do($"click {Ex}His/BtnClose", $"click {Ex}BtnHisAll");
         game.Until(() => Clones(Ex + "HisAll") == 2);
         Assert.Equal("player1234 player5678", game.Text(Ex + "HisAll/Row(Clone)[0]/Txt[1]") + " " + game.Text(Ex + "HisAll/Row(Clone)[1]/Txt[1]"));
+        CutHttp();
+        game.Do($"click {Ex}HisAll/BtnClose", $"click {Ex}BtnHis");
+        game.Until(() => game.Dialog == "Đã xảy ra lỗi. Vui lòng thử lại sau");
+        Assert.False(game.Lobby.loadingIcon.activeSelf);
     }
 
     [Fact]
