@@ -82,6 +82,7 @@ public class EggBreakCtl : MonoBehaviour {
         if (www.isNetworkError || www.isHttpError) {
             App.Trace ("Error when exchange on server " + www.error, DebugColor.red);
             LobbyCtl.Instance.dialogCtl.Show ("Đã xảy ra lỗi. Vui lòng thử lại sau", "ĐỒNG Ý");
+            yield break;
         }
 
         try {
@@ -108,6 +109,7 @@ public class EggBreakCtl : MonoBehaviour {
             StartCoroutine (waitForNewTurnThread);
         } catch (System.Exception error) {
             Debug.LogError ("[Error] when exchange " + error);
+            LobbyCtl.Instance.dialogCtl.Show ("Đã xảy ra lỗi. Vui lòng thử lại sau", "ĐỒNG Ý");
         }
     }
 
@@ -182,7 +184,7 @@ public class EggBreakCtl : MonoBehaviour {
         } catch (System.Exception error) {
             App.Trace ("Error when Instantiate exchange config : " + error, DebugColor.normal);
         }
-        telcoList[0].gameObject.GetComponent<Button> ().onClick.Invoke ();
+        if (telcoList.Count > 0) telcoList[0].gameObject.GetComponent<Button> ().onClick.Invoke ();
 
         try {
             for (int i = 0; i < data["card"].Count; i++) {

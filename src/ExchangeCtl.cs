@@ -114,6 +114,7 @@ public class ExchangeCtl : MonoBehaviour
 		{
 			App.Trace("Error when exchange on server " + www.error, DebugColor.red);
 			LobbyCtl.Instance.dialogCtl.Show("Đã xảy ra lỗi. Vui lòng thử lại sau", "ĐỒNG Ý");
+			yield break;
 		}
 		try
 		{

@@ -24,6 +24,7 @@ public class NotifyAllCtl : MonoBehaviour
         body.position = startPos.position;
         gameObject.SetActive(true);
         body.DOMove(targetPos.position, 0.25f).SetDelay(delay);
+        CancelInvoke("Hide");
         // Hide runs 5 seconds after the slide begins, so a delay of 2 calls it at 7 seconds. Hide
         // only slides the body back and leaves the object active.
         Invoke("Hide", 5f + delay);

@@ -66,9 +66,8 @@ public class UserInfoCtl : MonoBehaviour {
                 break;
             default:
                 // Any other value is an avatar name, kept for the reply handler; me.avatar changes
-                // before the server answers.
+                // when the server accepts it.
                 newAva = type;
-                LobbyCtl.Instance.me.avatar = newAva;
 
                 SocketRequest.UpdateAvatar(type);
                 break;
@@ -80,6 +79,7 @@ public class UserInfoCtl : MonoBehaviour {
 
         // Zero is success; otherwise the avatar picker stays open.
         if (status == 0) {
+            LobbyCtl.Instance.me.avatar = newAva;
             imgs[0].sprite = MyResources.GetImg(newAva);
 
             SetGroupsVisible();
