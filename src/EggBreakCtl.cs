@@ -77,7 +77,7 @@ public class EggBreakCtl : MonoBehaviour {
         data_rq.AddField ("provider", provider);
 
         form.AddField ("data", App.EncryptString (data_rq.ToString (), Const.AES_KEY, Const.AES_IV));
-        UnityWebRequest www = UnityWebRequest.Post (WebSocketClient.outSideHttpRequest + "dap-trung", form);
+        using UnityWebRequest www = UnityWebRequest.Post (WebSocketClient.outSideHttpRequest + "dap-trung", form);
         yield return www.SendWebRequest ();
         if (www.isNetworkError || www.isHttpError) {
             App.Trace ("Error when exchange on server " + www.error, DebugColor.red);
@@ -147,7 +147,7 @@ public class EggBreakCtl : MonoBehaviour {
         var data_rq = new JSONObject ();
         data_rq.AddField ("api_key", "YOUR_API_KEY");
         form.AddField ("data", App.EncryptString (data_rq.ToString (), Const.AES_KEY, Const.AES_IV));
-        UnityWebRequest www = UnityWebRequest.Post (WebSocketClient.outSideHttpRequest + "dap-trung/get-config", form);
+        using UnityWebRequest www = UnityWebRequest.Post (WebSocketClient.outSideHttpRequest + "dap-trung/get-config", form);
         yield return www.SendWebRequest ();
         if (www.isNetworkError || www.isHttpError) {
             LobbyCtl.Instance.loadingIcon.SetActive(false);

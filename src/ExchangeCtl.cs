@@ -58,7 +58,7 @@ public class ExchangeCtl : MonoBehaviour
 
 		form.AddField("data", App.EncryptString(data_rq.ToString(), Const.AES_KEY, Const.AES_IV));
 
-		UnityWebRequest www = UnityWebRequest.Post(WebSocketClient.outSideHttpRequest + "dap-trung/get-config", form);
+		using UnityWebRequest www = UnityWebRequest.Post(WebSocketClient.outSideHttpRequest + "dap-trung/get-config", form);
 
 		yield return www.SendWebRequest();
 
@@ -106,7 +106,7 @@ public class ExchangeCtl : MonoBehaviour
 
 		form.AddField("data", App.EncryptString(data_rq.ToString(), Const.AES_KEY, Const.AES_IV));
 
-		UnityWebRequest www = UnityWebRequest.Post(WebSocketClient.outSideHttpRequest + "dap-trung", form);
+		using UnityWebRequest www = UnityWebRequest.Post(WebSocketClient.outSideHttpRequest + "dap-trung", form);
 
 		yield return www.SendWebRequest();
 
@@ -159,7 +159,7 @@ public class ExchangeCtl : MonoBehaviour
 		form.AddField("data", App.EncryptString(data_rq.ToString(), Const.AES_KEY, Const.AES_IV));
 
 		LobbyCtl.Instance.ShowLoadingIcon(true);
-		UnityWebRequest www = UnityWebRequest.Post(WebSocketClient.outSideHttpRequest + "dap-trung/history", form);
+		using UnityWebRequest www = UnityWebRequest.Post(WebSocketClient.outSideHttpRequest + "dap-trung/history", form);
 		yield return www.SendWebRequest();
 
 		if (www.isNetworkError || www.isHttpError)

@@ -59,7 +59,7 @@ public class TopUpCardCtl : MonoBehaviour
         form.AddField("data", App.EncryptString(data_rq.ToString(), Const.AES_KEY, Const.AES_IV));
         string mUrl = WebSocketClient.outSideHttpRequest + "card-type-config";
         LobbyCtl.Instance.ShowLoadingIcon(true);
-        UnityWebRequest www = UnityWebRequest.Post(mUrl, form);
+        using UnityWebRequest www = UnityWebRequest.Post(mUrl, form);
         yield return www.SendWebRequest();
         if (www.isNetworkError || www.isHttpError)
         {
@@ -183,7 +183,7 @@ public class TopUpCardCtl : MonoBehaviour
         form.AddField("data", App.EncryptString(data_rq.ToString(), Const.AES_KEY, Const.AES_IV));
         string mUrl = WebSocketClient.outSideHttpRequest + "card-charge";
         LobbyCtl.Instance.ShowLoadingIcon(true);
-        UnityWebRequest www = UnityWebRequest.Post(mUrl, form);
+        using UnityWebRequest www = UnityWebRequest.Post(mUrl, form);
         yield return www.SendWebRequest();
         if (www.isNetworkError || www.isHttpError)
         {

@@ -5,7 +5,7 @@ using System.Text;
 
 namespace UnityEngine.Networking
 {
-    public class UnityWebRequest
+    public class UnityWebRequest : IDisposable
     {
         readonly HttpRequestMessage request;
         internal HttpJob job;
@@ -27,6 +27,8 @@ namespace UnityEngine.Networking
         public bool isNetworkError => job != null && job.isDone && job.networkError;
         public bool isHttpError => job != null && job.isDone && job.code >= 400;
         public string error => job?.isDone == true ? job.error : null;
+
+        public void Dispose() => request.Dispose();
     }
 
     public class DownloadHandler
