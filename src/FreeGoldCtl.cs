@@ -63,6 +63,19 @@ public class FreeGoldCtl : MonoBehaviour
 		WebSocketClient.Ws.OnUpdateRefCodeDone -= OnUpdateRefCode;
 	}
 
+	void OnDestroy()
+	{
+		// The video ad is shared and outlives this panel, so a restarted lobby's panel is not served twice.
+		if (AdsVideo == null) return;
+		AdsVideo.OnAdLoaded -= HandleRewardBasedVideoLoaded;
+		AdsVideo.OnAdFailedToLoad -= HandleRewardBasedVideoFailedToLoad;
+		AdsVideo.OnAdOpening -= HandleRewardBasedVideoOpened;
+		AdsVideo.OnAdStarted -= HandleRewardBasedVideoStarted;
+		AdsVideo.OnAdRewarded -= HandleRewardBasedVideoRewarded;
+		AdsVideo.OnAdClosed -= HandleRewardBasedVideoClosed;
+		AdsVideo.OnAdLeavingApplication -= HandleRewardBasedVideoLeftApplication;
+	}
+
 	public void Show()
 	{
 		WebSocketClient.Ws.OnUpdateRefCodeDone += OnUpdateRefCode;

@@ -78,6 +78,24 @@ public class FreeGoldTests
         Assert.Equal("(3)", game.Text(Body + "BtnVideo/TxtCount"));
     }
 
+    /// <summary>The store claims (IAP_TOPUP) sent while act runs.</summary>
+    static int Claims(Action act) => System.Text.RegularExpressions.Regex.Matches(Harness.Log(act), "requestType: 80\\|").Count;
+
+    [Fact]
+    public void AfterARestartAWatchedVideoSendsNoMoreClaimsThanBefore()
+    {
+        using var game = Open();
+        Harness.Run(3);
+        int before = Claims(() => game.Do($"click {Body}BtnVideo"));
+        Assert.True(before > 0);
+        var old = game.Lobby;
+        old.ReStartTheGame();
+        game.Until(() => !ReferenceEquals(game.Lobby, old) && game.Lobby.me != null, 10);
+        game.Do("click Lobby/Canvas/Lobby/BtnFreeGold");
+        Harness.Run(3);
+        Assert.Equal(before, Claims(() => game.Do($"click {Body}BtnVideo")));
+    }
+
     [Fact]
     public void AnAdPastTheDaysLimitOrClosedEarlyGivesNoClaim()
     {
