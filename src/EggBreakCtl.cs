@@ -59,7 +59,7 @@ public class EggBreakCtl : MonoBehaviour {
             return;
         }
         System.DateTime time = System.DateTime.Now;
-        long currentTime = time.Hour*3600 + time.Minute*60 + time.Second;
+        long currentTime = time.Ticks / System.TimeSpan.TicksPerSecond;
         if (currentTime - this.time < 15) {
             LobbyCtl.Instance.dialogCtl.Show ("Vui lòng chờ " + (15 - currentTime + this.time) + " giây nữa để tới lượt mở tiếp theo.", "ĐỒNG Ý");
             return;
@@ -77,11 +77,12 @@ public class EggBreakCtl : MonoBehaviour {
         data_rq.AddField ("provider", provider);
 
         form.AddField ("data", App.EncryptString (data_rq.ToString (), Const.AES_KEY, Const.AES_IV));
-        UnityWebRequest www = UnityWebRequest.Post (WebSocketClient.outSideHttpRequest + "dap-trung", form);
+        using UnityWebRequest www = UnityWebRequest.Post (WebSocketClient.outSideHttpRequest + "dap-trung", form);
         yield return www.SendWebRequest ();
         if (www.isNetworkError || www.isHttpError) {
             App.Trace ("Error when exchange on server " + www.error, DebugColor.red);
             LobbyCtl.Instance.dialogCtl.Show ("Đã xảy ra lỗi. Vui lòng thử lại sau", "ĐỒNG Ý");
+            yield break;
         }
 
         try {
@@ -108,6 +109,7 @@ public class EggBreakCtl : MonoBehaviour {
             StartCoroutine (waitForNewTurnThread);
         } catch (System.Exception error) {
             Debug.LogError ("[Error] when exchange " + error);
+            LobbyCtl.Instance.dialogCtl.Show ("Đã xảy ra lỗi. Vui lòng thử lại sau", "ĐỒNG Ý");
         }
     }
 
@@ -145,7 +147,7 @@ public class EggBreakCtl : MonoBehaviour {
         var data_rq = new JSONObject ();
         data_rq.AddField ("api_key", "YOUR_API_KEY");
         form.AddField ("data", App.EncryptString (data_rq.ToString (), Const.AES_KEY, Const.AES_IV));
-        UnityWebRequest www = UnityWebRequest.Post (WebSocketClient.outSideHttpRequest + "dap-trung/get-config", form);
+        using UnityWebRequest www = UnityWebRequest.Post (WebSocketClient.outSideHttpRequest + "dap-trung/get-config", form);
         yield return www.SendWebRequest ();
         if (www.isNetworkError || www.isHttpError) {
             LobbyCtl.Instance.loadingIcon.SetActive(false);
@@ -182,7 +184,7 @@ public class EggBreakCtl : MonoBehaviour {
         } catch (System.Exception error) {
             App.Trace ("Error when Instantiate exchange config : " + error, DebugColor.normal);
         }
-        telcoList[0].gameObject.GetComponent<Button> ().onClick.Invoke ();
+        if (telcoList.Count > 0) telcoList[0].gameObject.GetComponent<Button> ().onClick.Invoke ();
 
         try {
             for (int i = 0; i < data["card"].Count; i++) {

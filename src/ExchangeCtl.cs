@@ -58,7 +58,7 @@ public class ExchangeCtl : MonoBehaviour
 
 		form.AddField("data", App.EncryptString(data_rq.ToString(), Const.AES_KEY, Const.AES_IV));
 
-		UnityWebRequest www = UnityWebRequest.Post(WebSocketClient.outSideHttpRequest + "dap-trung/get-config", form);
+		using UnityWebRequest www = UnityWebRequest.Post(WebSocketClient.outSideHttpRequest + "dap-trung/get-config", form);
 
 		yield return www.SendWebRequest();
 
@@ -106,7 +106,7 @@ public class ExchangeCtl : MonoBehaviour
 
 		form.AddField("data", App.EncryptString(data_rq.ToString(), Const.AES_KEY, Const.AES_IV));
 
-		UnityWebRequest www = UnityWebRequest.Post(WebSocketClient.outSideHttpRequest + "dap-trung", form);
+		using UnityWebRequest www = UnityWebRequest.Post(WebSocketClient.outSideHttpRequest + "dap-trung", form);
 
 		yield return www.SendWebRequest();
 
@@ -114,6 +114,7 @@ public class ExchangeCtl : MonoBehaviour
 		{
 			App.Trace("Error when exchange on server " + www.error, DebugColor.red);
 			LobbyCtl.Instance.dialogCtl.Show("Đã xảy ra lỗi. Vui lòng thử lại sau", "ĐỒNG Ý");
+			yield break;
 		}
 		try
 		{
@@ -158,12 +159,13 @@ public class ExchangeCtl : MonoBehaviour
 		form.AddField("data", App.EncryptString(data_rq.ToString(), Const.AES_KEY, Const.AES_IV));
 
 		LobbyCtl.Instance.ShowLoadingIcon(true);
-		UnityWebRequest www = UnityWebRequest.Post(WebSocketClient.outSideHttpRequest + "dap-trung/history", form);
+		using UnityWebRequest www = UnityWebRequest.Post(WebSocketClient.outSideHttpRequest + "dap-trung/history", form);
 		yield return www.SendWebRequest();
 
 		if (www.isNetworkError || www.isHttpError)
 		{
 			App.Trace("Error when load exchange his: " + www.error, DebugColor.red);
+			LobbyCtl.Instance.ShowLoadingIcon(false);
 			LobbyCtl.Instance.dialogCtl.Show("Đã xảy ra lỗi. Vui lòng thử lại sau", "ĐỒNG Ý");
 		}
 		else

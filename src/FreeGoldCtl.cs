@@ -63,6 +63,19 @@ public class FreeGoldCtl : MonoBehaviour
 		WebSocketClient.Ws.OnUpdateRefCodeDone -= OnUpdateRefCode;
 	}
 
+	void OnDestroy()
+	{
+		// The video ad is shared and outlives this panel, so a restarted lobby's panel is not served twice.
+		if (AdsVideo == null) return;
+		AdsVideo.OnAdLoaded -= HandleRewardBasedVideoLoaded;
+		AdsVideo.OnAdFailedToLoad -= HandleRewardBasedVideoFailedToLoad;
+		AdsVideo.OnAdOpening -= HandleRewardBasedVideoOpened;
+		AdsVideo.OnAdStarted -= HandleRewardBasedVideoStarted;
+		AdsVideo.OnAdRewarded -= HandleRewardBasedVideoRewarded;
+		AdsVideo.OnAdClosed -= HandleRewardBasedVideoClosed;
+		AdsVideo.OnAdLeavingApplication -= HandleRewardBasedVideoLeftApplication;
+	}
+
 	public void Show()
 	{
 		WebSocketClient.Ws.OnUpdateRefCodeDone += OnUpdateRefCode;
@@ -116,6 +129,12 @@ public class FreeGoldCtl : MonoBehaviour
 			ADS_VIDEO_ID = VIDEO_ID[0];
 			ADS_BANNER_FULL_ID = BANNER_ID[0];
 		}
+		else
+		{
+			ADS_APP_ID = APP_ID[1];
+			ADS_VIDEO_ID = VIDEO_ID[1];
+			ADS_BANNER_FULL_ID = BANNER_ID[1];
+		}
 		MobileAds.Initialize(ADS_APP_ID);
 
 		AdsVideo = RewardBasedVideoAd.Instance; //Video
@@ -157,8 +176,6 @@ public class FreeGoldCtl : MonoBehaviour
 	{
 		App.Trace("HandleRewardBasedVideoFailedToLoad event received with message: "
 						 + args.Message);
-
-		Invoke("_HandleRewardBasedVideoFailedToLoad", 1);
 	}
 
 	void _HandleRewardBasedVideoFailedToLoad()

@@ -59,11 +59,13 @@ public class TopUpCardCtl : MonoBehaviour
         form.AddField("data", App.EncryptString(data_rq.ToString(), Const.AES_KEY, Const.AES_IV));
         string mUrl = WebSocketClient.outSideHttpRequest + "card-type-config";
         LobbyCtl.Instance.ShowLoadingIcon(true);
-        UnityWebRequest www = UnityWebRequest.Post(mUrl, form);
+        using UnityWebRequest www = UnityWebRequest.Post(mUrl, form);
         yield return www.SendWebRequest();
         if (www.isNetworkError || www.isHttpError)
         {
             App.Trace("Error while get recharge config " + www.error, DebugColor.red);
+            LobbyCtl.Instance.ShowLoadingIcon(false);
+            LobbyCtl.Instance.dialogCtl.Show("Đã xảy ra lỗi, vui lòng thử lại sau");
         }
         else
         {
@@ -181,11 +183,13 @@ public class TopUpCardCtl : MonoBehaviour
         form.AddField("data", App.EncryptString(data_rq.ToString(), Const.AES_KEY, Const.AES_IV));
         string mUrl = WebSocketClient.outSideHttpRequest + "card-charge";
         LobbyCtl.Instance.ShowLoadingIcon(true);
-        UnityWebRequest www = UnityWebRequest.Post(mUrl, form);
+        using UnityWebRequest www = UnityWebRequest.Post(mUrl, form);
         yield return www.SendWebRequest();
         if (www.isNetworkError || www.isHttpError)
         {
             App.Trace(www.error);
+            LobbyCtl.Instance.ShowLoadingIcon(false);
+            LobbyCtl.Instance.dialogCtl.Show("Đã xảy ra lỗi. Vui lòng thử lại sau!");
         }
         else
         {
