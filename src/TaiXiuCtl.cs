@@ -255,7 +255,7 @@ public class TaiXiuCtl : MonoBehaviour
 
 			case (int)SendType.RES_BET:
                 txtMyTotalBet[(int)data["pot"].i].text = App.FormatMoney(data["total"].i);
-                myTotalBet = (int)data["total"].i;
+                myTotalBet = data["total"].i;
 
 				if (threadAllBet[(int)data["pot"].i] != null) StopCoroutine(threadAllBet[(int)data["pot"].i]);
 
@@ -330,6 +330,8 @@ public class TaiXiuCtl : MonoBehaviour
 					currentUserCount[0] = data["room"]["minCount"].i;
 					threadUserCount[0] = App.TweenNum(txtUserCount[0], value3, currentUserCount[0]);
 					StartCoroutine(threadUserCount[0]);
+
+					if (threadUserCount[1] != null) StopCoroutine(threadUserCount[1]);
 
 					var value4 = currentUserCount[1];
 					currentUserCount[1] = data["room"]["maxCount"].i;
@@ -770,8 +772,8 @@ public class TaiXiuCtl : MonoBehaviour
             }
             else
             {
-                // (index + 1) * 3 is the dice sum: sums below 10 use gojs[12], others gojs[11].
-                if ((index + 1)  * 3 < 10) goj = Instantiate(gojs[12], gojs[12].transform.parent, false);
+                // (index + 1) * 3 is the dice sum: up to 10 (XỈU) uses gojs[12], others gojs[11].
+                if ((index + 1)  * 3 <= 10) goj = Instantiate(gojs[12], gojs[12].transform.parent, false);
                 else goj = Instantiate(gojs[11], gojs[11].transform.parent, false);
             }
 
@@ -1034,7 +1036,7 @@ public class TaiXiuCtl : MonoBehaviour
                     spawnedGoj[type][i].SetActive(gojs[7 + type].activeSelf); 
                 }
 
-                for (int i = 0; i < spawnedLines[type].Count; i++)
+                for (int i = 0; spawnedLines.ContainsKey(type) && i < spawnedLines[type].Count; i++)
                 {
                     spawnedLines[type][i].SetActive(gojs[7 + type].activeSelf);
                 }
@@ -1087,7 +1089,7 @@ public class TaiXiuCtl : MonoBehaviour
         var request = new TaixiuRequest()
         {
             type = (int)SendType.REQ_BET,
-            bet = (int)numCurrentBet,
+            bet = numCurrentBet,
             pot = numCurrentBetSide
         };
 
@@ -1138,7 +1140,7 @@ public class TaiXiuCtl : MonoBehaviour
 		{
             GameObject goj = Instantiate(popHisEle, popHisEle.transform.parent, false);
 
-            TextMeshProUGUI[] txts = goj.GetComponentsInChildren<TextMeshProUGUI>();
+            TextMeshProUGUI[] txts = goj.GetComponentsInChildren<TextMeshProUGUI>(true);
 
             txts[0].text = "#" + data["history"][i]["id"].i;
             txts[1].text = Regex.Unescape(data["history"][i]["time"].str);
@@ -1148,7 +1150,7 @@ public class TaiXiuCtl : MonoBehaviour
             txts[4].text = data["history"][i]["result"].str;
             txts[5].text = App.FormatMoney(data["history"][i]["win"].i);
 
-            Image[] ims = goj.GetComponentsInChildren<Image>();
+            Image[] ims = goj.GetComponentsInChildren<Image>(true);
 
             // Alternating rows: even rows hide images 6..11 and odd rows hide 0..5. Indexes follow
             // GetComponentsInChildren order, which includes goj's own Image first if it has one.

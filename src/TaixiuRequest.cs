@@ -4,6 +4,6 @@
 public class TaixiuRequest
 {
     public int type;
-    public int bet;
+    public long bet;
     public int pot;
 }

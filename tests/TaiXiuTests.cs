@@ -112,6 +112,13 @@ public class TaiXiuTests
         Assert.Equal("Số tiền đặt tối thiểu là 200 GOLD.", game.Dialog);
         Assert.Equal("0", game.Text(TX + "Xiu/TxtMyTotal"));
         Assert.Equal(93965, game.Server.FindUser("player1234").Gold);
+
+        // a stake past the int range reaches the server whole
+        game.Server.AddGold(game.Server.FindUser("player1234"), 3000000000);
+        game.Until(() => game.Lobby.me.gold == 3000093965);
+        Click(game, "Tai/BtnBet", "KeyBoard/BtnOther", "KeyBoard2/Btn3", "KeyBoard2/Btn000", "KeyBoard2/Btn000", "KeyBoard2/Btn000", "KeyBoard2/BtnOk");
+        game.Until(() => game.Text(TX + "Tai/TxtMyTotal") == "3.000.000.000");
+        Assert.Equal(93965, game.Server.FindUser("player1234").Gold);
     }
 
     [Fact]
