@@ -236,10 +236,13 @@ public class GoldRushCtl : MonoBehaviour
     }
 
     /// <summary>
-    /// Closes every popup and returns to the stake picker.
+    /// Closes every popup and returns to the stake picker; a dig's countdown ends with its match.
     /// </summary>
     void SetForNewMatch() {
         currState = GoldRushState.end;
+        if (countDounwThread != null) {
+            StopCoroutine(countDounwThread);
+        }
         for (int i = 0; i < popGojs.Length; i++) {
             popGojs[i].SetActive(false);
         }
@@ -270,6 +273,8 @@ public class GoldRushCtl : MonoBehaviour
 
         //Hide reward text
         rsText.gameObject.SetActive(false);
+        rsGoldText.gameObject.SetActive(false);
+        rsGoldText2.gameObject.SetActive(false);
 
         // Reset remain rush
         btnHide.SetActive(true);
@@ -382,7 +387,7 @@ public class GoldRushCtl : MonoBehaviour
             }
             yield return new WaitForSeconds(4);                                    
             SetForNewMatch();
-            PrepareForNewmatch();
+            PrepareForNewmatch(true);
         }
         // Balance is taken from the server value and shown only once the animation ends.
         LobbyCtl.Instance.OnUserGoldChanging(totalGold);
@@ -482,7 +487,7 @@ public class GoldRushCtl : MonoBehaviour
                 // Nhay thang vao menu
                 App.Trace("ĐÉO HIỂU", DebugColor.normal);
                 SetForNewMatch();
-                PrepareForNewmatch();
+                PrepareForNewmatch(true);
                 LobbyCtl.Instance.OnUserGoldChanging(data["curent_user_gold"].i);
                 LobbyCtl.Instance.dialogCtl.Show(Const.hideSuccess, "ĐỒNG Ý", null);
                 break;
@@ -522,7 +527,7 @@ public class GoldRushCtl : MonoBehaviour
 
             // Text order follows the template's child order: id, time, type, stake, opponent,
             // gold.
-            TextMeshProUGUI[] texts = newIns.GetComponentsInChildren<TextMeshProUGUI>();
+            TextMeshProUGUI[] texts = newIns.GetComponentsInChildren<TextMeshProUGUI>(true);
             texts[0].text = "#" + data["history"][i]["id"].i;
 
             texts[1].text = App.FormatStringWihtSlash(data["history"][i]["time"].str);
@@ -570,7 +575,7 @@ public class GoldRushCtl : MonoBehaviour
         for (int i = 0; i < data["hide_list"].Count; ++i) {
             GameObject newIns = Instantiate(hideHisEle, hideHisEle.transform.parent, false);
 
-            TextMeshProUGUI[] texts = newIns.GetComponentsInChildren<TextMeshProUGUI>();
+            TextMeshProUGUI[] texts = newIns.GetComponentsInChildren<TextMeshProUGUI>(true);
             // Parsed day-first with vi-VN culture; a string that does not parse throws and stops
             // the list from being built.
             DateTime timeBuh = DateTime.Parse(data["hide_list"][i]["dateTime"].str, new System.Globalization.CultureInfo("vi-VN"));
@@ -583,7 +588,7 @@ public class GoldRushCtl : MonoBehaviour
             int matchId = (int)data["hide_list"][i]["id"].i;
             int bet = (int)data["hide_list"][i]["bet"].i;
             newIns.GetComponent<Image>().enabled = i % 2 == 1 ? false : true;
-            Button delBtn = newIns.GetComponentInChildren<Button>();
+            Button delBtn = newIns.GetComponentInChildren<Button>(true);
             delBtn.onClick.AddListener(() => {
                 SocketRequest.GoldRush_DeleteOne(111, () => {
                     App.Trace("Time out on delete a macth", DebugColor.normal);

@@ -59,7 +59,7 @@ public class PopGoldRushCtl : MonoBehaviour
     public void Select(int type)
     {
         // Blocks further picks until the current chest's count-up finishes; in real mode the flag
-        // is cleared only after the server's gold_rush result arrives.
+        // is cleared only after the server's gold_rush result arrives or the request times out.
         if (isOpening) return;
         isOpening = true;
         currentSelectedChest = type;
@@ -68,6 +68,7 @@ public class PopGoldRushCtl : MonoBehaviour
             // The result comes back through OnSlotStart, which also updates remainCount.
             SocketRequest.SLOT_Spin(2,new System.Collections.Generic.List<int> { remainCount }, () => {
                 App.Trace("GOLD RUSH TIME OUT", DebugColor.normal);
+                isOpening = false;
             });
         }
         else

@@ -147,6 +147,29 @@ public class GoldRushTests
     }
 
     [Fact]
+    public void AMatchAfterALostOneRunsOnItsOwnCountdownAndShowsOnlyItsWin()
+    {
+        using var game = new Game("player5678");
+        Open(game);
+        Hide(game, 0, 9);
+        Hide(game, 0, 0, 1, 2, 3, 4);
+        As(game, "player1234");
+        for (int match = 0; match < 2; match++)
+        {
+            // the lost match's countdown would run out in the next match's intro
+            if (match == 1) Harness.Run(297);
+            game.Do($"click {P}PopFind1/BtnDig");
+            game.Until(() => game.Shown(Board));
+            for (int spot = 0; spot < 5; spot++) Dig(game, spot, (4 - spot).ToString());
+            game.Until(() => game.Shown(Board + "/TxtResult"));
+            Assert.Equal($"BẠN ĐÃ ĐÀO ĐƯỢC {5 * match}/5", game.Text(Board + "/TxtResult"));
+            Assert.Equal(match == 0, game.Shown(Board + "/TxtLoss"));
+            game.Until(() => game.Shown(P + "PopFind1"));
+        }
+        Assert.Equal(93965 - 500 + 475, game.Server.FindUser("player1234").Gold);
+    }
+
+    [Fact]
     public void HidingPicksUpToFiveSpotsAndGoldShortRefusals()
     {
         using var game = new Game();
