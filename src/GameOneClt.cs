@@ -595,8 +595,8 @@ public class GameOneClt : MonoBehaviour
         }
         FadeVolume(0.1f, 0.5f);
         // A bonus ends auto spin and opens the gold rush round. The game becomes ready only after
-        // that popup is started. In practice mode the round is skipped.
-        if (rand == 3)
+        // that popup is started. In practice mode the round is skipped and auto spin goes on.
+        if (rand == 3 && !isTestSpin)
         {
             if (!isTestSpin)
             {
@@ -839,6 +839,7 @@ public class GameOneClt : MonoBehaviour
                     currlineSelectList[i] = 1;
                     SetLines(i, true);
                 }
+                currentSeletedLinesCount = 20;
             }
 
             txtTotalBet.text = App.FormatMoney(CurrentBet * currentSeletedLinesCount);

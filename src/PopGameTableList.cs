@@ -38,7 +38,8 @@ public class PopGameTableList : MonoBehaviour
         for (int i = 0; i < data.Count; i++)
         {
             GameObject go = Instantiate(ele, ele.transform.parent, false);
-            TextMeshProUGUI[] tmps = go.GetComponentsInChildren<TextMeshProUGUI>();
+            // The clone is still inactive, so its texts are found only with includeInactive.
+            TextMeshProUGUI[] tmps = go.GetComponentsInChildren<TextMeshProUGUI>(true);
             // Each data row needs at least columnCount entries, and the template at least
             // columnCount text children, or indexing throws.
             for (int j = 0; j < columnCount; j++)

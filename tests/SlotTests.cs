@@ -85,6 +85,8 @@ public class SlotTests
         Assert.Equal("5.000.000", game.Text(Ui + "Header/TxtChest"));
         Assert.Equal("20.000", game.Text(Ui + "Footer/TxtTotalBet"));
 
+        // lines cleared at a stake: practice plays all 20
+        game.Do($"click {Ui}Footer/BtnLines", $"click {Pop}LineSelect/Body/BtnNone");
         Bet(game, 0);
         Assert.Equal("CHƠI THỬ", game.Text(Ui + "Footer/TxtBet"));
         Spin(game, null);
