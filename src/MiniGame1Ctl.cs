@@ -237,12 +237,14 @@ public class MiniGame1Ctl : MonoBehaviour
                 ResetTime();
             }
 
+            // The refill works on a copy, since a press during the wait clears the shared list.
+            var pieces = CurrentSelectPieces.ToList();
             yield return new WaitForSeconds(0.75f);
 
-            for (int i = 0; i < CurrentSelectPieces.Count; i++)
+            for (int i = 0; i < pieces.Count; i++)
             {
                 // Deactivated pieces become reusable by SpawnPiece's name lookup.
-                CurrentSelectPieces[i].gameObject.SetActive(false);
+                pieces[i].gameObject.SetActive(false);
 
                 var newPiece = SpawnPiece(UnityEngine.Random.Range(0, piece_target_list.Count).ToString());
 
@@ -253,11 +255,11 @@ public class MiniGame1Ctl : MonoBehaviour
 
                 currentPieceId++;
                 newPiece.PieceId = currentPieceId;
-                newPiece.PieceX = CurrentSelectPieces[i].PieceX;
-                newPiece.PieceY = CurrentSelectPieces[i].PieceY;
+                newPiece.PieceX = pieces[i].PieceX;
+                newPiece.PieceY = pieces[i].PieceY;
                 // The new piece takes over the cell and its coordinates. It starts at 0.75 scale,
                 // pops to full size, and is drawn behind its siblings.
-                newPiece.transform.localPosition = CurrentSelectPieces[i].transform.localPosition;
+                newPiece.transform.localPosition = pieces[i].transform.localPosition;
                 newPiece.transform.localScale = Vector2.one * 0.75f;
                 newPiece.transform.SetAsFirstSibling();
                 newPiece.gameObject.SetActive(true);

@@ -82,6 +82,8 @@ public class MiniGame1Tests : IDisposable
         Assert.Equal(new[] { "LineH(Clone)" }, Enumerable.Range(0, board.childCount).Select(board.GetChild).Where(t => t.name.StartsWith("Line")).Select(t => t.name));
         Harness.Run(0.7f);
         Assert.All(pair, p => Assert.True(p.gameObject.activeSelf));
+        // the next swipe's press during the pause leaves this refill whole
+        Do("press", "release");
         Harness.Run(0.1f);
         Assert.All(pair, p => Assert.False(p.gameObject.activeSelf));
         Assert.DoesNotContain(Enumerable.Range(0, board.childCount).Select(board.GetChild), t => t.name.StartsWith("Line"));
