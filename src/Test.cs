@@ -84,9 +84,9 @@ public class Test : MonoBehaviour
             int payLoadSize = System.BitConverter.ToInt32(task, 0);
             App.Trace("payLoadSize " + payLoadSize, DebugColor.normal);
             // A type-1 header is 9 bytes: call type, four single bytes and the 4-byte length. The
-            // check is made against the whole stream length, not the bytes left.
+            // check is made against the bytes left after the frames already read.
             int bufferLength = ((int)reader.BaseStream.Length);
-            if ((payLoadSize + 9) <= bufferLength)
+            if ((payLoadSize + 9) <= bufferLength - readedCount)
             {
                 byte[] buffer = reader.ReadBytes(payLoadSize);
                 string data_print = string.Empty;
@@ -100,7 +100,7 @@ public class Test : MonoBehaviour
                 readedCount += payLoadSize + 9;
                 if ((bufferLength - readedCount) > 9)
                 {
-                    ResponseData(reader);
+                    StartCoroutine(ResponseData(reader));
                 }
 
             }
@@ -116,14 +116,14 @@ public class Test : MonoBehaviour
             int neededBytes = System.BitConverter.ToInt32(task2, 0);
             
             int bufferLength = ((int)reader.BaseStream.Length);
-            if ((neededBytes + 8) <= bufferLength)
+            if ((neededBytes + 8) <= bufferLength - readedCount)
             {
                 byte[] buffer = reader.ReadBytes(neededBytes);
                 App.Trace(ZenMessagePack.DeserializeObject(buffer), DebugColor.normal);
                 readedCount += neededBytes + 8;
                 if ((bufferLength - readedCount) > 8)
                 {
-                    ResponseData(reader);
+                    StartCoroutine(ResponseData(reader));
                 }
             }
         }

@@ -266,12 +266,12 @@ public class WebSocketClient : MonoBehaviour {
 			byte[] payLoad_length = reader.ReadBytes (4).Reverse ().ToArray ();
 			int payLCount = BitConverter.ToInt32 (payLoad_length, 0);
 			int totalLength = (int) reader.BaseStream.Length;
-			if (payLCount + 9 <= totalLength) {
+			if (payLCount + 9 <= totalLength - readedCount) {
 				byte[] data = reader.ReadBytes (payLCount);
 				OnResponse ((WarpRequestTypeCode) requestType, resultCode, data);
 				readedCount += (payLCount + 9);
 				if (totalLength - readedCount > 9) {
-					ResponseData (reader);
+					StartCoroutine (ResponseData (reader));
 				}
 			}
 		} else if (calltype == 0x02) // notify
@@ -282,12 +282,12 @@ public class WebSocketClient : MonoBehaviour {
 			byte[] payLoad_length = reader.ReadBytes (4).Reverse ().ToArray ();
 			int payLCount = BitConverter.ToInt32 (payLoad_length, 0);
 			int totalLength = (int) reader.BaseStream.Length;
-			if (payLCount + 8 <= totalLength) {
+			if (payLCount + 8 <= totalLength - readedCount) {
 				byte[] data = reader.ReadBytes (payLCount);
 				OnNotify ((WarpNotifyTypeCode) notifyTypeCode, data);
 				readedCount += (payLCount + 8);
 				if (totalLength - readedCount > 8) {
-					ResponseData (reader);
+					StartCoroutine (ResponseData (reader));
 				}
 			}
 		} else {

@@ -39,6 +39,17 @@ public class NetworkTests
         Assert.Contains("\"sessionid\":2052977892", log);
         Assert.Contains("\"username\":\"player1234\"", log);
         Assert.Contains("\"gold\":93965", log);
+
+        // two whole frames and the start of a third in one chunk: the two at once, the third when its rest comes
+        var test = Commands.Find("Test/Test").GetComponent<Test>();
+        var third = Notify(WarpNotifyTypeCode.WORLD_CHAT_NOTIFICATION, Payload(new Dictionary<string, object> { ["n"] = 3 }));
+        log = Harness.Log(() => test.ResponseData(Notify(WarpNotifyTypeCode.WORLD_CHAT_NOTIFICATION, Payload(new Dictionary<string, object> { ["n"] = 1 }))
+            .Concat(Response(WarpRequestTypeCode.FEEDBACK, 0, Payload(new Dictionary<string, object> { ["n"] = 2 }))).Concat(third.Take(10)).ToArray()));
+        Assert.Contains("{\"n\":1}", log);
+        Assert.Contains("{\"n\":2}", log);
+        Assert.DoesNotContain("{\"n\":3}", log);
+        Assert.DoesNotContain("Exception", log);
+        Assert.Contains("{\"n\":3}", Harness.Log(() => test.ResponseData(third.Skip(10).ToArray())));
     }
 
     [Fact]
@@ -62,6 +73,17 @@ public class NetworkTests
         chat = null;
         ws.ResponseData(new byte[] { 9, 1, 2, 3 });
         ws.ResponseData(frame);
+        Assert.Equal("xin chào", chat);
+
+        // two whole frames and the start of a third in one chunk: both events at once, the third when its rest comes
+        feedback = (WarpResponseResultCode)(-1);
+        chat = null;
+        Assert.DoesNotContain("Exception", Harness.Log(() => ws.ResponseData(Response(WarpRequestTypeCode.FEEDBACK, (int)WarpResponseResultCode.SUCCESS,
+            Payload(new Dictionary<string, object> { ["z"] = 1 })).Concat(frame).Concat(frame.SkipLast(3)).ToArray())));
+        Assert.Equal(WarpResponseResultCode.SUCCESS, feedback);
+        Assert.Equal("xin chào", chat);
+        chat = null;
+        ws.ResponseData(frame.TakeLast(3).ToArray());
         Assert.Equal("xin chào", chat);
     }
 
