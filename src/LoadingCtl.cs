@@ -42,12 +42,12 @@ public class LoadingCtl : MonoBehaviour
 
 
             timeToLoad += Time.deltaTime;
-            txtTime.text = "LOADING: " + timeToLoad.ToString("{0.00}");
+            txtTime.text = "LOADING: " + timeToLoad.ToString("0.00");
             yield return null;
         }
 
         
-        txtTime.text = "TOTAL: " + timeToLoad.ToString("{0.00}");
+        txtTime.text = "TOTAL: " + timeToLoad.ToString("0.00");
         slider.value = 100;
 
         try
@@ -95,7 +95,7 @@ public class LoadingCtl : MonoBehaviour
 
 
                 timeToLoad += Time.deltaTime;
-                txtTime.text = "DOWNLOADING..." + timeToLoad.ToString("{0.00}");
+                txtTime.text = "DOWNLOADING..." + timeToLoad.ToString("0.00");
                 yield return null;
             }
 
@@ -108,6 +108,7 @@ public class LoadingCtl : MonoBehaviour
 
                 File.WriteAllBytes(path, www.bytes);
             }
+            www.Dispose();
 
         }
 

@@ -17,7 +17,7 @@ namespace UnityEngine
     }
 
     /// <summary>A GET request started by the constructor.</summary>
-    public class WWW
+    public class WWW : IDisposable
     {
         readonly HttpJob job;
 
@@ -28,6 +28,9 @@ namespace UnityEngine
         public string error => job.isDone ? job.error : null;
         public byte[] bytes => job.data;
         public string text => Encoding.UTF8.GetString(job.data);
+
+        /// <summary>Releases the downloaded bytes.</summary>
+        public void Dispose() => job.data = Array.Empty<byte>();
 
         /// <summary>Sized from a PNG header; other data gives Unity's 8x8 "?" texture.</summary>
         public Texture2D texture
